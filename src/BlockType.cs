@@ -1,0 +1,8 @@
+/// <summary>
+/// Kinds of grid cell in a district.
+/// </summary>
+public enum BlockType {
+    Terrain,
+    Road,
+    XRoad,
+}

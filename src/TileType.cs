@@ -1,0 +1,4 @@
+/// <summary>
+/// Kinds of tile laid on the grid.
+/// </summary>
+public enum TileType { Block, Road, Crossroad }

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class UndergroundNetworkToggle : MonoBehaviour {
+    public UndergroundNetworkType _networktype;
+    
+    /// <summary>
+    /// Turning the toggle off does nothing; only selecting it switches the interface into
+    /// underground mode.
+    /// </summary>
+    public void OnToggled(bool on) {
+        if(on) {
+            SwissArmyKnife.Singleton<IngameInterface>.Instance.SelectedNetworkType = _networktype;
+            SwissArmyKnife.Singleton<IngameInterface>.Instance.OnUndergroundModeSelected();
+        }
+    }
+}

@@ -73,9 +73,7 @@ public class Block : MonoBehaviour {
 
 		// Clamping keeps the gradient lookup and the letter index inside their ranges.
 		value = Mathf.Clamp01(value);
-		// A value of 1 rounds to the texture width, one past the last pixel; GetPixel then clamps
-		// or wraps per the texture's wrap mode.
-		int pixelInScale = Mathf.RoundToInt(_heatMapGradient.width * value);
+		int pixelInScale = Mathf.RoundToInt((_heatMapGradient.width - 1) * value);
 		// Colour-blind mode reads the bottom row of the gradient, otherwise the top row.
 		int line = IngameInterface.ColorBlindMode ? 0 : _heatMapGradient.height - 1;
 		Color newColor  = _heatMapGradient.GetPixel(pixelInScale, line);
@@ -228,7 +226,7 @@ public class Block : MonoBehaviour {
 
 		// An empty plot is only walkable; other styles get infinite time so paths avoid it.
 		switch (style) {
-			case MotionStyle.WALK:
+			case MotionStyle.Walking:
 				return (2f / Pathfinder.SIDESTRIP_WALK_SPEED); // 2 -> side strip + pedestrian way
 			default:
 				return float.PositiveInfinity;

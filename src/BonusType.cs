@@ -1,4 +1,4 @@
 /// <summary>
-/// Categories of building bonus.
+/// Categories of building bonus; None is -1, for a bonus of no category.
 /// </summary>
-public enum BonusType { Miscellanous, Heating, Wall, Roof }
+public enum BonusType { None = -1, Miscellanous, Heating, Wall, Roof }

@@ -297,8 +297,8 @@ public class Construction : MonoBehaviour {
 		}
 		_selectedConstruction = this;
 		// A construction that is still a preview opens the bubble in construction mode. Any other
-		// state shows indicators.
-		_bubble.Populate(_visibility == Visibility.AlmostReal ? BubbleMode.Construction : BubbleMode.Indicators);
+		// state opens it locked.
+		_bubble.Populate(_visibility == Visibility.AlmostReal ? BubbleMode.Constructing : BubbleMode.Locked);
 		_bubble.Open();
 	}
 	

@@ -50,6 +50,8 @@ public class TileRow {
 public class District : SwissArmyKnife.Singleton<District> {
 	public const int ROWS = 15;
 	public const int LINES = 11;
+	public const int HEIGHT = LINES;
+	public const int WIDTH = ROWS;
 	public static int BLOCKS_X = 7;
 	public static int BLOCKS_Z = 5;
 	public TileRow[] _grid;

@@ -38,7 +38,7 @@ public class InfoPanel : SwissArmyKnife.Singleton<InfoPanel>
 
         for (int d = 0; d < 3; ++d)
         {
-            HeatmapType type = d == 0 ? HeatmapType.InfoPanelEcology : d == 1 ? HeatmapType.InfoPanelEconomy : HeatmapType.InfoPanelSocial;
+            HeatmapType type = d == 0 ? HeatmapType.Ecology : d == 1 ? HeatmapType.Economy : HeatmapType.Social;
             float previousValue = _values[d];
             float value = HeatmapManager.Instance.GetHeatmap(type).AverageValue;
             value *= Bookkeeper.Instance._smileyFactors[d];

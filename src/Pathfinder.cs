@@ -9,7 +9,8 @@ using SwissArmyKnife;
 public class Pathfinder : Singleton<Pathfinder>
 {
 		/// <summary>
-		/// Indexed [line, row, style]. The third dimension has one entry per MotionStyle value.
+		/// Indexed [line, row, style]. The third dimension has one entry per motion style, Count
+		/// left out.
 		/// </summary>
 		public Node[,,] _nodes;
 		private Node[] _cityConnectionNodes;
@@ -30,11 +31,11 @@ public class Pathfinder : Singleton<Pathfinder>
 
 		public void CreateNodes ()
 		{
-				_nodes = new Node[District.LINES, District.ROWS, System.Enum.GetValues (typeof(MotionStyle)).Length];
+				_nodes = new Node[District.LINES, District.ROWS, (int)MotionStyle.Count];
 				for (int row=0; row<District.ROWS; row++) {
 						for (int line=0; line<District.LINES; line++) {
 								Block block = District.Instance._blocks [line, row];
-								for (int style=0; style<System.Enum.GetValues (typeof(MotionStyle)).Length; style++) {
+								for (int style=0; style<(int)MotionStyle.Count; style++) {
 										Node node = new Node (District.Instance.GridPosition (line, row));
 										node.Line = line;
 										node.Row = row;
@@ -67,7 +68,7 @@ public class Pathfinder : Singleton<Pathfinder>
 		{
 				for (int row=0; row<District.ROWS; row++) {
 						for (int line=0; line<District.LINES; line++) {
-								for (int style=0; style<System.Enum.GetValues (typeof(MotionStyle)).Length; style++) {
+								for (int style=0; style<(int)MotionStyle.Count; style++) {
 										_nodes [line, row, style].ClearConnections ();
 								}
 						}
@@ -128,7 +129,7 @@ public class Pathfinder : Singleton<Pathfinder>
 								if ((row % 2 + line % 2) == 1) {
 										Block block = District.Instance._blocks [line, row];
 										if (block != null) {
-												for (int style=0; style<System.Enum.GetValues (typeof(MotionStyle)).Length; style++) {
+												for (int style=0; style<(int)MotionStyle.Count; style++) {
 														Node node = _nodes [line, row, style];
 														float time = block.GetSegmentTravelTime ((MotionStyle)style);
 														// An infinite segment time means this style cannot
@@ -184,7 +185,7 @@ public class Pathfinder : Singleton<Pathfinder>
 				Vector3 horOffset = new Vector3 (0.05f, 0f, 0);
 				for (int row=0; row<District.ROWS; row++) {
 						for (int line=0; line<District.LINES; line++) {
-								for (int style=0; style<System.Enum.GetValues (typeof(MotionStyle)).Length; style++) {
+								for (int style=0; style<(int)MotionStyle.Count; style++) {
 										Node node = _nodes [line, row, style];
 										Vector3 start = node._position + offsetsByStyle [style];
 										if (node.Block != null && style == 0) {
@@ -239,7 +240,7 @@ public class Pathfinder : Singleton<Pathfinder>
 				_nodesToVisit = new List<Node> ();
 				for (int row = 0; row<District.ROWS; row++) {
 						for (int line=0; line<District.LINES; line++) {
-								for (int s=0; s<System.Enum.GetValues (typeof(MotionStyle)).Length; s++) {
+								for (int s=0; s<(int)MotionStyle.Count; s++) {
 										Node node = _nodes [line, row, s];
 										// Only nodes of the requested style and walking nodes take
 										// part. All other nodes are skipped as neighbours during

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.Events;
 using System.Security;
 
@@ -32,11 +31,14 @@ public class SaveStore : SwissArmyKnife.Singleton<SaveStore>
     }
 
     /// <summary>
-    /// Downloads an image into a new texture; the texture is not passed on or stored anywhere.
+    /// Downloads an image into a new texture and passes it to m_ImageFileEvent if any listeners are
+    /// assigned.
     /// </summary>
     IEnumerator LoadExternalTexture(string url)
     {
         WWW www = new WWW(url); yield return www; Texture2D texture = new Texture2D(1, 1); www.LoadImageIntoTexture(texture);
+
+        if (m_ImageFileEvent != null) m_ImageFileEvent.Invoke(texture);
     }
 
     public enum Backend
@@ -285,8 +287,8 @@ public class SaveStore : SwissArmyKnife.Singleton<SaveStore>
     }
 
     /// <summary>
-    /// Appends the extension and hands off to ExportText, which has an empty body here, so the
-    /// result is always true.
+    /// Appends the extension and hands off to ExportText, which writes the file under the persistent
+    /// data path; the result is always true.
     /// </summary>
     public bool ExportFile(string name, string content)
     {
@@ -311,7 +313,7 @@ public class SaveStore : SwissArmyKnife.Singleton<SaveStore>
 
     static private void Flush() { /* Nothing yet */ }
 
-    static public void ExportText(string content, string fileName, string gameObject) { }
+    static public void ExportText(string content, string fileName, string gameObject) { File.WriteAllText(Path.Combine(Application.persistentDataPath, fileName), content); }
     static public void ExportImage(string content, string fileName, string gameObject) { }
     static public void ImportText() { }
     static public void ImportImage() { }
@@ -320,8 +322,10 @@ public class SaveStore : SwissArmyKnife.Singleton<SaveStore>
 
     void OnFileSelected(string url)
     {
+        StartCoroutine(LoadExternalText(url));
     }
     void OnImageSelected(string url)
     {
+        StartCoroutine(LoadExternalTexture(url));
     }
 }

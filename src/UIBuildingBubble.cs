@@ -2,19 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SwissArmyKnife;
 
-/// <summary>
-/// Values map to UI states of the bubble; None is never assigned to Mode, it only tells Populate to
-/// keep the current mode.
-/// </summary>
-public enum BubbleMode
-{
-    Warning,
-    Constructing,
-    Locked,
-    Modifying,
-    None,
-}
-
 [RequireComponent(typeof(Bubble))]
 public class UIBuildingBubble : UIModuleDisplay
 {

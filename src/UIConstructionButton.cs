@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using SwissArmyKnife;
 
 /// <summary>
 /// Toggle in the construction panel that starts placement of one prefab.

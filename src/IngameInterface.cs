@@ -1,0 +1,68 @@
+using UnityEngine;
+using SwissArmyKnife;
+
+/// <summary>
+/// Scene-wide entry point of the interface: refreshes what depends on the city after a change and
+/// switches the underground networks on and off.
+/// </summary>
+public class IngameInterface : Singleton<IngameInterface>
+{
+    public static bool ColorBlindMode;
+
+    public UndergroundNetworkType SelectedNetworkType { get; set; }
+
+    /// <summary>
+    /// Cached heatmaps are dropped, so the info panel reads maps of the city as it is now.
+    /// </summary>
+    public void OnCityChanged()
+    {
+        Singleton<HeatmapManager>.Instance.ClearHeatmaps();
+        Singleton<InfoPanel>.Instance.RefreshDisplay();
+    }
+
+    public void Reset()
+    {
+        Singleton<ConstructionInterface>.Instance.Reset();
+    }
+
+    public void HideALlNetworks()
+    {
+        foreach (UndergroundNetwork network in Singleton<District>.Instance._undergroundnetworksbyType)
+        {
+            network.gameObject.SetActive(false);
+        }
+    }
+
+    public void ShowNetwork(UndergroundNetworkType type, bool interactive, float alpha)
+    {
+        UndergroundNetwork network = Singleton<District>.Instance._undergroundnetworksbyType[(int)type];
+        network.gameObject.SetActive(true);
+        network.SetInteractive(interactive);
+        network.SetAlpha(alpha);
+    }
+
+    public void OnUndergroundModeSelected()
+    {
+        Singleton<ConstructionInterface>.Instance.InitUndergroundMode();
+        HideALlNetworks();
+        ShowNetwork(SelectedNetworkType, true, 1f);
+        Singleton<HeatmapManager>.Instance.DisplayNetworkMap(Singleton<District>.Instance._undergroundnetworksbyType[(int)SelectedNetworkType]);
+    }
+
+    /// <summary>
+    /// Leaving equipment mode only leaves the underground mode; a building or road mode stays.
+    /// </summary>
+    public void OnEquipmentModeSelected(bool on)
+    {
+        if (on)
+        {
+            OnUndergroundModeSelected();
+            return;
+        }
+        HideALlNetworks();
+        if (Singleton<ConstructionInterface>.Instance.Mode == ConstructionMode.Underground)
+        {
+            Singleton<ConstructionInterface>.Instance.InitDefaultMode();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace SwissArmyKnife
+{
+    /// <summary>
+    /// Shows its tooltip, and its coins when not 0, on the tooltip canvas while the pointer is on it.
+    /// </summary>
+    public class TooltipObject : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        public string _tooltip;
+        public int _coins;
+
+        public void OnPointerEnter(PointerEventData eventData)
+        {
+            Singleton<TooltipCanvas>.Instance.Show(this);
+        }
+
+        public void OnPointerExit(PointerEventData eventData)
+        {
+            Singleton<TooltipCanvas>.Instance.Hide(this);
+        }
+    }
+}

@@ -724,6 +724,7 @@ public class Construction : MonoBehaviour {
 		// refreshed before the old variant is shown again.
 		IsCustomized = _wasCustomized;
 		CurrentVariantIndex = _oldVariantIndex;
+		OnModulesOrBoniChanged();
 		
 	}
 	
@@ -808,6 +809,7 @@ public class Construction : MonoBehaviour {
 				}
 			}      
 		}
+		OnModulesOrBoniChanged();
 	}
 	
 	public void RemoveAnyBonusOfType(BonusType type) {

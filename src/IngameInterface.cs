@@ -12,6 +12,15 @@ public class IngameInterface : Singleton<IngameInterface>
     public UndergroundNetworkType SelectedNetworkType { get; set; }
 
     /// <summary>
+    /// Runs once the constructions of the district have taken their blocks, so the info panel shows
+    /// the figures of the district as it loads.
+    /// </summary>
+    void Start()
+    {
+        OnCityChanged();
+    }
+
+    /// <summary>
     /// Cached heatmaps are dropped, so the info panel reads maps of the city as it is now.
     /// </summary>
     public void OnCityChanged()

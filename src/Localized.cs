@@ -22,7 +22,7 @@ public static class Localized
             {
                 string[] fields = line.Split('\t');
                 if (fields.Length >= 2)
-                    _texts[fields[0].Trim()] = fields[1].Trim();
+                    _texts[fields[0].Trim()] = fields[1].TrimEnd('\r');
             }
         }
 

@@ -71,7 +71,11 @@ namespace UnityEngine
             try { scene.build(); }
             finally { Resume(); }
             s_LevelJustLoaded = true;
+            LoadedScenes++;
         }
+
+        /// <summary>How many scenes have been loaded, so the host can tell that a frame loaded one.</summary>
+        public static int LoadedScenes { get; private set; }
 
         internal static int SceneIndexOf(string name)
         {

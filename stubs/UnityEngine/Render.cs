@@ -22,16 +22,16 @@ namespace UnityEngine
         public float intensity = 1f;
     }
 
-    /// <summary>Keeps its parameters; a trigger stays set until the host reads it.</summary>
+    /// <summary>Keeps its parameters; the host reads them to show what the animation would.</summary>
     public class Animator : Behaviour
     {
         readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
-        readonly HashSet<string> m_Triggers = new HashSet<string>();
 
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
         public bool GetBool(string name) { return m_Bools.TryGetValue(name, out bool value) && value; }
-        public void SetTrigger(string name) { m_Triggers.Add(name); }
-        public bool IsTriggerSet(string name) { return m_Triggers.Contains(name); }
-        public void ResetTrigger(string name) { m_Triggers.Remove(name); }
+        public void SetTrigger(string name) { lastTrigger = name; }
+
+        /// <summary>The trigger set last, null before any.</summary>
+        public string lastTrigger { get; private set; }
     }
 }

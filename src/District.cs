@@ -190,11 +190,9 @@ public class District : SwissArmyKnife.Singleton<District> {
 				} else if(i%2 == 0 && j%2 == 1) {
 					blockType = BlockType.Road;
 					block = _firstRoad_2_1;
-					block._narrowStreet = _grid[i]._tileInfos[j]._narrowStreet;
 				} else if(i%2 == 1 && j%2 == 0) {
 					blockType = BlockType.Road;
 					block = _firstRoad_1_2;
-					block._narrowStreet = _grid[i]._tileInfos[j]._narrowStreet;
 				}
 				if(block != null) {
 					// The first terrain block and first two roads (i+j up to 3) reuse the scene
@@ -207,6 +205,7 @@ public class District : SwissArmyKnife.Singleton<District> {
 						block.transform.rotation = block.transform.rotation;
 					}
 					block.Intialize(this, j, i);
+					block._narrowStreet = _grid[i]._tileInfos[j]._narrowStreet;
 					if(blockType == BlockType.Terrain) {
 						block.name = "Terrain block at " + j + "/" + i;
 					} else {

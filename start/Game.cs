@@ -232,7 +232,7 @@ public class Game
                     : info._instance != null ? info._instance.name.Replace("(Clone)", "") + "@" + info._rotation
                     : ".";
                 if (info._instance != null && info._instance.GetComponent<Construction>() == null && block == null)
-                    cell = info._prefab.name + "@" + info._rotation;
+                    cell = info._prefab.name.StartsWith("Border") ? "=" : info._prefab.name + "@" + info._rotation;
                 if (block != null)
                 {
                     if (block.Construction != null && block.Construction.Visibility != Visibility.Real) cell += "(" + block.Construction.Visibility + ")";

@@ -121,6 +121,7 @@ public class Saves : Saves<DistrictSave, Saves>
 								if (!block)
 										continue;
 								Construction construction = block.Construction;  
+								block.SpentCash = 0;
 								// Building plots are reset to empty terrain before the save is
 								// applied.
 								if (line % 2 == 1 && row % 2 == 1) {

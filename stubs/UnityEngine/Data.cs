@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine
@@ -106,12 +107,23 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Handed on to System.Text.Json, with public fields and no properties, as the engine serializes.</summary>
+    /// <summary>
+    /// Handed on to System.Text.Json, with public fields and no properties, and a null string written
+    /// as an empty one, as the engine serializes.
+    /// </summary>
     public static class JsonUtility
     {
+        class EmptyForNull : JsonConverter<string>
+        {
+            public override bool HandleNull { get { return true; } }
+            public override string Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) { return reader.GetString() ?? ""; }
+            public override void Write(Utf8JsonWriter writer, string value, JsonSerializerOptions options) { writer.WriteStringValue(value ?? ""); }
+        }
+
         static readonly JsonSerializerOptions s_Options = new JsonSerializerOptions
         {
             IncludeFields = true,
+            Converters = { new EmptyForNull() },
             TypeInfoResolver = new DefaultJsonTypeInfoResolver
             {
                 Modifiers =

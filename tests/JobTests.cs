@@ -274,3 +274,88 @@ public class JobTests
         Assert.True(game.Shown("Vue piéton"));
     }
 }
+
+public class SceneLifeAndToolkitTests
+{
+    [Fact]
+    public void LampsFlickerLightsFaceTheirWayBubblesFaceTheCameraAndRingsLayOut()
+    {
+        Game game = Play.District(1950);
+        Light lamp = Object.FindObjectOfType<FlickeringPointLight>().GetComponent<Light>();
+        var intensities = Enumerable.Range(0, 10).Select(i => { game.Frame(); return lamp.intensity; }).ToList();
+        Assert.True(intensities.Distinct().Count() > 1);
+        Assert.All(intensities, i => Assert.InRange(i, 2f * 0.7f, 2f * 1.3f));
+        TrafficLight[] lights = Object.FindObjectsOfType<TrafficLight>();
+        Assert.True(lights[0]._redLight.enabled && !lights[0]._greenLight.enabled);
+        Assert.True(lights[1]._greenLight.enabled && !lights[1]._redLight.enabled);
+
+        game.Do("click Info@1,1", "frames 60");
+        Transform bubble = Play.Plot(1, 1).Construction.GetComponentInChildren<UIBuildingBubble>().transform;
+        Assert.True(Quaternion.Dot(bubble.rotation, Camera.main.transform.rotation) > 0.999f);
+        Assert.Equal(0.0008f * (bubble.position - Camera.main.transform.position).magnitude, bubble.localScale.x, 3);
+        Transform ring = bubble.FindChild("Content").FindChild("Modules");
+        Assert.All(Enumerable.Range(0, 6), i => Assert.Equal(60f, ((RectTransform)ring.GetChild(i)).anchoredPosition.magnitude, 2));
+
+        game.Do("click Modifier", "click Aucun bonus");
+        Transform disk = bubble.FindChild("Content").FindChild("Bonus").FindChild("BonusChoice");
+        var radii = Enumerable.Range(0, 8).Select(i => ((RectTransform)disk.GetChild(i)).anchoredPosition.magnitude).ToList();
+        Assert.Equal(0f, radii[0], 2);
+        Assert.All(radii.Skip(1), r => Assert.Equal(30f / Mathf.Sin(Mathf.PI / 7), r, 2));
+    }
+
+    [Fact]
+    public void TooltipsCursorsColourBoxesAndDynamicTexts()
+    {
+        Game game = Play.District();
+        game.Do("click Info@1,1", "click Modifier", "click Module 4", "hover Choix 3");
+        Assert.Equal("Logement haut de gamme", Play.Text("TooltipText"));
+        Assert.Equal("60", Play.Text("CoinsText"));
+        game.Do("point 5 5");
+        Assert.Null(TooltipCanvasShown());
+
+        game.Do("click Bâtiments", "hover Parc");
+        Assert.Equal("cursor_build", Cursor.texture.name);
+        game.Do("hover Bâtiments");
+        Assert.Null(Cursor.texture);
+
+        ColorPickerGroup picker = Object.FindObjectOfType<ColorPickerGroup>();
+        Assert.All(picker.GetComponentsInChildren<ColorBox>(), box => Assert.Equal(picker.color, box.GetComponent<Image>().color));
+        picker.color = Color.red;
+        Assert.All(picker.GetComponentsInChildren<ColorBox>(), box => Assert.Equal(Color.red, box.GetComponent<Image>().color));
+
+        game.Do("click Module 4", "click Choix 3", "click Valider");
+        Assert.Equal("180", Play.Text("CostCopy"));
+    }
+
+    static string TooltipCanvasShown()
+    {
+        return TooltipCanvas.Instance._panel.activeSelf ? TooltipCanvas.Instance._text.text : null;
+    }
+
+    [Fact]
+    public void AuthoringToolsMadeTheVariantsNetworksAndTiles()
+    {
+        Game game = Play.District();
+        Construction housing = Tileshop.Instance._buildingPrefabs[0];
+        Assert.Null(housing.transform.FindChild("Model"));
+        Assert.Equal(2, housing._variants.Length);
+        VariantModel second = housing._variants[1]._variantModel;
+        Assert.Equal("Model", second._model.name);
+        Assert.Equal(LayerMask.NameToLayer("Ghosts"), second._ghost.GetComponentsInChildren<MeshRenderer>(true)[0].gameObject.layer);
+        Assert.Equal(housing._ghostMaterial, second._ghost.transform.GetChild(1).GetComponent<MeshRenderer>().material);
+        Assert.NotNull(second._phantom);
+
+        UndergroundNetwork network = global::District.Instance._undergroundnetworksbyType[0];
+        Assert.Equal(82, network._connections.Count(c => c != null));
+        Assert.Equal(48, network._nodes.Count(n => n != null));
+        var stray = Object.Instantiate(network._connectionPrefab);
+        stray.transform.SetParent(network.transform);
+        network.CleanUp();
+        Assert.True(stray == null);
+
+        TileInfo vertical = TileInfo.Get(2, 1);
+        Assert.Equal(90, vertical._rotation);
+        Assert.Equal(global::District.Instance.GridPosition(1, 2), vertical._instance.transform.position);
+        Assert.Equal(0, TileInfo.Get(1, 2)._rotation);
+    }
+}

@@ -151,11 +151,9 @@ namespace UnityEngine
         {
             string path = url.StartsWith("file://") ? url.Substring("file://".Length) : url;
             try { m_Bytes = File.ReadAllBytes(path); }
-            catch (Exception e) { error = e.Message; }
+            catch (IOException e) { Debug.LogError(e.Message); }
         }
 
-        public string error { get; private set; }
-        public byte[] bytes { get { return m_Bytes; } }
         public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 
         /// <summary>Decoded by StbImageSharp; rows are turned bottom-up as the engine keeps them.</summary>
@@ -185,7 +183,7 @@ namespace UnityEngine
 
         public int width { get; private set; }
         public int height { get; private set; }
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
+        public TextureWrapMode wrapMode { get; } = TextureWrapMode.Repeat;
 
         public void Reinitialize(int width, int height)
         {
@@ -202,8 +200,6 @@ namespace UnityEngine
         public Color GetPixel(int x, int y) { return m_Pixels[Wrap(y, height) * width + Wrap(x, width)]; }
 
         public void SetPixel(int x, int y, Color color) { m_Pixels[Wrap(y, height) * width + Wrap(x, width)] = color; }
-
-        public void Apply() { }
     }
 
     public class Sprite : Object { }

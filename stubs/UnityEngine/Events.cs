@@ -33,8 +33,6 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasArgument = true, argument = argument });
         }
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-
         /// <summary>A copy with the persistent listeners only, their targets (and object arguments) remapped.</summary>
         internal UnityEventBase CloneWith(Func<Object, Object> remap)
         {
@@ -86,7 +84,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
         public void Invoke() { InvokeAll(new object[0], m_Calls); }
     }
 
@@ -96,7 +93,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
         public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }, m_Calls); }
     }
 }

@@ -4,12 +4,11 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
     {
-        public static Scene GetActiveScene() { return new Scene { name = Engine.ActiveSceneName, buildIndex = Engine.ActiveSceneIndex }; }
+        public static Scene GetActiveScene() { return new Scene { name = Engine.ActiveSceneName }; }
 
         /// <summary>The scene is loaded at the end of the frame.</summary>
         public static void LoadScene(int sceneBuildIndex) { Engine.RequestLoad(sceneBuildIndex); }

@@ -97,7 +97,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
     }
 
@@ -110,7 +109,7 @@ namespace UnityEngine
                 if (box.m_Destroyed || !box.enabled || !box.gameObject.activeInHierarchy) continue;
                 if ((layerMask & (1 << box.gameObject.layer)) == 0) continue;
                 if (box.Intersect(ray, radius, out float distance) && distance <= maxDistance)
-                    yield return new RaycastHit { collider = box, distance = distance, point = ray.GetPoint(distance) };
+                    yield return new RaycastHit { collider = box, distance = distance };
             }
         }
 
@@ -152,13 +151,12 @@ namespace UnityEngine
     /// <summary>The state of the mouse, keys and axes, set by the host for a frame.</summary>
     public static class Input
     {
-        static readonly HashSet<int> s_ButtonsHeld = new HashSet<int>(), s_ButtonsDown = new HashSet<int>(), s_ButtonsUp = new HashSet<int>();
+        static readonly HashSet<int> s_ButtonsDown = new HashSet<int>(), s_ButtonsUp = new HashSet<int>();
         static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
 
-        public static bool GetMouseButton(int button) { return s_ButtonsHeld.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return s_ButtonsDown.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return s_ButtonsUp.Contains(button); }
 
@@ -171,8 +169,8 @@ namespace UnityEngine
 
         // ----- Host -----
 
-        public static void PressMouseButton(int button) { s_ButtonsHeld.Add(button); s_ButtonsDown.Add(button); }
-        public static void ReleaseMouseButton(int button) { s_ButtonsHeld.Remove(button); s_ButtonsUp.Add(button); }
+        public static void PressMouseButton(int button) { s_ButtonsDown.Add(button); }
+        public static void ReleaseMouseButton(int button) { s_ButtonsUp.Add(button); }
         public static void PressKey(KeyCode key) { s_KeysDown.Add(key); }
         public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
 
@@ -186,7 +184,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             EndFrame();
-            s_ButtonsHeld.Clear();
             s_Axes.Clear();
             mousePosition = Vector3.zero;
         }
@@ -212,8 +209,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
     }
 
     public enum CursorMode { Auto, ForceSoftware }
@@ -228,6 +225,6 @@ namespace UnityEngine
 
     public static class GUIUtility
     {
-        public static int hotControl { get; set; }
+        public static int hotControl { get { return 0; } }
     }
 }

@@ -142,6 +142,7 @@ public class JobTests
         game.Do("click Info@1,1", "click Copier", "click Fermer la bulle", "click Info@1,3", "click Modifier", "click Coller", "click Valider");
 
         Assert.Equal(Play.Plot(1, 1).Construction.ModulesPerSlot, Play.Plot(1, 3).Construction.ModulesPerSlot);
+        Assert.Contains(Play.Plot(1, 3).Construction.ModulesAndBoni, m => m._id == "H_SOCIAL");
         Assert.Equal(3 * 30 + 3 * 40, Play.Spent);
         Assert.Empty(Play.Problems);
     }

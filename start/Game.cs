@@ -229,10 +229,9 @@ public class Game
                 Block block = district._blocks[line, row];
                 TileInfo info = district._grid[row]._tileInfos[line];
                 string cell = block != null && block.Construction != null ? block.Construction._id
-                    : info._instance != null ? info._instance.name.Replace("(Clone)", "") + "@" + info._rotation
-                    : ".";
-                if (info._instance != null && info._instance.GetComponent<Construction>() == null && block == null)
-                    cell = info._prefab.name.StartsWith("Border") ? "=" : info._prefab.name + "@" + info._rotation;
+                    : info._instance == null ? "."
+                    : info._prefab.name.StartsWith("Border") ? "="
+                    : info._prefab.name + "@" + info._rotation;
                 if (block != null)
                 {
                     if (block.Construction != null && block.Construction.Visibility != Visibility.Real) cell += "(" + block.Construction.Visibility + ")";

@@ -21,11 +21,9 @@ namespace UnityEngine
             get
             {
                 s_Cameras.RemoveAll(c => c.m_Destroyed);
-                return s_Cameras.FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+                return s_Cameras.FirstOrDefault(c => c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera"));
             }
         }
-
-        bool CompareTag(string value) { return gameObject.tag == value; }
 
         float TanHalfFov { get { return (float)Math.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad); } }
         static float Aspect { get { return (float)Screen.width / Screen.height; } }

@@ -330,8 +330,7 @@ namespace UnityEngine
         internal static Object Clone(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) return CloneAsset(original);
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             s_Suspended++;
             GameObject clone;
@@ -345,14 +344,6 @@ namespace UnityEngine
             }
             finally { Resume(); }
             return (Object)map[original];
-        }
-
-        static Object CloneAsset(Object original)
-        {
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            CopyFields(original, copy, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
-            copy.name = original.name + "(Clone)";
-            return copy;
         }
 
         static GameObject CloneStructure(GameObject source, Transform parent, Dictionary<object, object> map)

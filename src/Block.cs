@@ -24,6 +24,7 @@ public class Block : MonoBehaviour {
 	public Text _heatMapLetter;
 	public Texture2D _heatMapGradient;
 	private float _lastValue;
+	private bool _lastInvalid;
 	public string _debugString;
 	public Image _firstBubble;
 	private List<Image> _bubbles;
@@ -89,8 +90,10 @@ public class Block : MonoBehaviour {
 		_heatMapLetter.text = "" + "DCBA"[Mathf.FloorToInt(Mathf.Clamp(value * 4f, 0f, 3.99f))];
 
 		_debugString += "value = " + value + ", color = " + newColor + ", tex = " + _heatMapLetter.text + "\n";
-		// Remembered so the colour can be redrawn when colour-blind mode changes.
+		// Remembered so the colour can be redrawn when colour-blind mode changes, and an invalid
+		// plot stays hidden when the maps are shown again.
 		_lastValue = value;
+		_lastInvalid = invalid;
 		HideCash();
 	}
 
@@ -126,7 +129,7 @@ public class Block : MonoBehaviour {
 
 	public void ShowHeatmap(bool show) {
 		if(_heatMapBackground != null) {
-			_heatMapBackground.gameObject.SetActive(show);
+			_heatMapBackground.gameObject.SetActive(show && !_lastInvalid);
 		}
 	}
 
@@ -138,7 +141,7 @@ public class Block : MonoBehaviour {
 	public static void OnColorblindModChanged() {
 		Block[] blocks = FindObjectsOfType<Block>();
 		foreach (Block block in blocks) {
-			block.DisplayValue01(block._lastValue);
+			block.DisplayValue01(block._lastValue, block._lastInvalid);
 		}
 	}
 

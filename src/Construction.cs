@@ -222,6 +222,7 @@ public class Construction : MonoBehaviour {
 	{
 	
 		CurrentVariantIndex = _initialVariantIndex >= 0 && _initialVariantIndex < _variants.Length ? _initialVariantIndex : 0;
+		CopyModulesFromCurrentVariant();
 		
 		_customVariantModel = _variants[CurrentVariantIndex]._variantModel;
 		
@@ -330,6 +331,7 @@ public class Construction : MonoBehaviour {
 		// The old construction gets its block back before this one is destroyed, so the block
 		// never stays without a construction.
 		Destroy(gameObject);
+		Singleton<IngameInterface>.Instance.OnCityChanged();
 	}
 
 	public void AutoPopulate() {

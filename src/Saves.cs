@@ -122,10 +122,12 @@ public class Saves : Saves<DistrictSave, Saves>
 										continue;
 								Construction construction = block.Construction;  
 								block.SpentCash = 0;
-								// Building plots are reset to empty terrain before the save is
-								// applied.
+								// Building plots are reset to empty terrain and road cells to no
+								// road before the save is applied.
 								if (line % 2 == 1 && row % 2 == 1) {
 										block.PlaceEmptyTerrain ();
+								} else {
+										district.SetPrefab (row, line, null);
 								}
 								if (construction) { 
 										Destroy (construction.gameObject);
@@ -197,6 +199,7 @@ public class Saves : Saves<DistrictSave, Saves>
 														Debug.LogError ("Bonus not found: " + blockSave.BoniIds [m] + string.Empty);
 												}
 										} 
+										construction.IsCustomized = true;
 								}  
 								construction.Block = block;
 								construction.Visibility = Visibility.Real;

@@ -380,8 +380,7 @@ public class UIBuildingBubble : UIModuleDisplay
     public void OnAbandonModificationClicked()
     {
         _construction.RestoreStateBeforeModification();
-        Mode = BubbleMode.Locked;
-        Repopulate();
+        Populate(BubbleMode.Locked);
     }
 
     /// <summary>

@@ -317,7 +317,7 @@ public class UndergroundNetwork : MonoBehaviour {
 
     /// <summary>
     /// A shorter string only updates its prefix; extra characters are ignored. Any character other
-    /// than '1' turns the connection off, and this does not recompute connected blocks.
+    /// than '1' turns the connection off.
     /// </summary>
     internal void ConnectionsFromString(string from) {
         int length = System.Math.Min(_connections.Length, from.Length);
@@ -328,5 +328,7 @@ public class UndergroundNetwork : MonoBehaviour {
             if (connection != null)
                 connection.IsActive = connsarr [i] == '1';
         }
+
+        UpdateConnectedBlocks();
     }
 }

@@ -180,6 +180,11 @@ public class JobTests
         Assert.True(HeatmapManager.Instance._roadSigns.activeSelf);
         game.Do("click Cartes visibles");
         Assert.False(plot._heatMapBackground.gameObject.activeSelf);
+        game.Do("click Carte Logement social", "click Cartes visibles");
+        Assert.False(Play.Plot(1, 3)._heatMapBackground.gameObject.activeSelf);
+        game.Do("click Daltonien");
+        Assert.True(Play.Plot(1, 1)._heatMapBackground.gameObject.activeSelf);
+        Assert.False(Play.Plot(1, 3)._heatMapBackground.gameObject.activeSelf);
         Assert.Empty(Play.Problems);
     }
 
@@ -202,18 +207,26 @@ public class JobTests
     public void SavedDistrictIsListedAndLoadedBack()
     {
         Game game = Play.District();
-        game.Do("click Info@1,1", "click Modifier", "click Module 1", "click Choix 3", "click Valider", "click Sauvegarder");
+        game.Do("click Info@1,1", "click Modifier", "click Module 1", "click Choix 3", "click Valider",
+            "click Bâtiments", "click Parc", "point 3 5", "mouse", "click Variante suivante", "click Construire",
+            "click Routes", "click Bulldozer", "point 1 4", "mouse",
+            "click Équipements", "click Réseau Eau", "point 0 11", "mouse", "point 1 10", "mouse", "click Sauvegarder");
         Assert.Contains("Quartier sauvegardé", game.Show());
         string name = Saves.AllNames.Single();
+        int parkCash = Play.Plot(3, 5).SpentCash;
 
-        game.Do("click Info@1,1", "click Détruire", "click Démolir", "frames 1");
-        Assert.Equal("T_EMPTY", Play.Id(1, 1));
-        game.Do("click Ouvrir", "click " + name, "frames 100");
+        game.Do("click Menu", "frames 20", "click Commencer", "frames 20", "click Ouvrir", "click " + name, "frames 100");
 
         Construction loaded = Play.Plot(1, 1).Construction;
         Assert.Equal("B_HOUSING", loaded._id);
         Assert.Equal("H_HIGH", loaded.ModulesPerSlot[0]._id);
-        Assert.Equal(180, Play.Spent);
+        Assert.True(loaded.IsCustomized);
+        Construction park = Play.Plot(3, 5).Construction;
+        Assert.Equal(park._variants[1]._modulesPerSlot, park.ModulesPerSlot);
+        Assert.Null(Play.Id(1, 4));
+        Assert.Equal("X_Straight_Street", global::District.Instance._grid[4]._tileInfos[0]._prefab.name);
+        Assert.True(global::District.Instance._undergroundnetworksbyType[(int)UndergroundNetworkType.Water].IsBlockConnected(9, 1));
+        Assert.Equal(180 + parkCash, Play.Spent);
         Assert.Equal(180, Play.Plot(1, 1).SpentCash);
         Assert.False(SavePanel.Instance.gameObject.activeSelf);
         Assert.Empty(Play.Problems);

@@ -31,11 +31,14 @@ public class ConstructionRuleTests
     {
         Game game = Play.District();
         Construction park = Play.Plot(7, 9).Construction;
+        string tenants = Play.Text("Tenants");
         game.Do("click Bâtiments", "click Immeuble de logements", "point 7 9", "mouse");
         Assert.False(park.gameObject.activeSelf);
+        Assert.NotEqual(tenants, Play.Text("Tenants"));
 
         game.Do("click Abandonner", "frames 1");
         Assert.Same(park, Play.Plot(7, 9).Construction);
+        Assert.Equal(tenants, Play.Text("Tenants"));
         Assert.True(park.gameObject.activeSelf);
         Assert.Equal(0, Play.Spent);
     }
@@ -154,6 +157,7 @@ public class ConstructionRuleTests
 
         Assert.Equal(before, housing.ModulesAndBoni);
         Assert.Equal(0, Play.Spent);
+        Assert.False(game.Shown("Aucun bonus"));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using SwissArmyKnife;
 
 /// <summary>
@@ -10,6 +11,9 @@ public class IngameInterface : Singleton<IngameInterface>
     public static bool ColorBlindMode;
 
     public UndergroundNetworkType SelectedNetworkType { get; set; }
+
+    public Toggle _equipmentToggle;
+    public Toggle[] _networkToggles;
 
     /// <summary>
     /// Runs once the constructions of the district have taken their blocks, so the info panel shows
@@ -59,15 +63,19 @@ public class IngameInterface : Singleton<IngameInterface>
     }
 
     /// <summary>
-    /// Leaving equipment mode only leaves the underground mode; a building or road mode stays.
+    /// Entering equipment mode turns on the toggle of the network shown. Leaving it turns the
+    /// equipment toggle off, which closes its panel, and only leaves the underground mode; a
+    /// building or road mode stays.
     /// </summary>
     public void OnEquipmentModeSelected(bool on)
     {
         if (on)
         {
+            _networkToggles[(int)SelectedNetworkType].isOn = true;
             OnUndergroundModeSelected();
             return;
         }
+        _equipmentToggle.isOn = false;
         HideALlNetworks();
         if (Singleton<ConstructionInterface>.Instance.Mode == ConstructionMode.Underground)
         {

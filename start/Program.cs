@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// Starts the game at its menu and plays the commands read from standard input, one a line, until
-/// the input ends or the game quits.
+/// the input ends or the game quits, then saves the PlayerPrefs.
 /// </summary>
 public static class Program
 {
@@ -17,5 +17,7 @@ public static class Program
         string line;
         while (!game.Quit && (line = Console.ReadLine()) != null)
             Console.Write(game.Run(line));
+        // As the player does when the game ends.
+        UnityEngine.PlayerPrefs.Save();
     }
 }

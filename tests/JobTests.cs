@@ -28,6 +28,8 @@ public class JobTests
         Assert.True(Camera.main.GetComponent<Vortex>().enabled);
         game.Do("frames 20");
         Assert.Equal("Quartier 1950", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Vortex swirl = Camera.main.GetComponent<Vortex>();
+        Assert.True(!swirl.enabled && swirl.angle > 0);
         Assert.Equal("B_HOSPITAL", Play.Id(5, 7));
 
         game.Do("click Menu", "click Quitter");
@@ -92,6 +94,7 @@ public class JobTests
 
         game.Do("click Avenue", "point 1 2", "mouse");
         Assert.Equal("R_STREET", Play.Id(1, 2));
+        Assert.Contains("image Forbidden forbidden", game.Show());
         Assert.Equal(45, Play.Spent);
         Assert.Empty(Play.Problems);
     }
@@ -151,7 +154,9 @@ public class JobTests
     public void NetworkConnectionsArePaidAndConnectPlotsFromTheEntry()
     {
         Game game = Play.District();
-        game.Do("click Équipements", "click Réseau Eau", "point 0 11", "mouse", "point 1 10", "mouse");
+        game.Do("click Équipements");
+        Assert.True(game.Find("Réseau Eau").GetComponent<Toggle>().isOn);
+        game.Do("point 0 11", "mouse", "point 1 10", "mouse");
 
         UndergroundNetwork water = global::District.Instance._undergroundnetworksbyType[(int)UndergroundNetworkType.Water];
         Assert.Equal(6, Play.Spent);
@@ -159,6 +164,8 @@ public class JobTests
         Assert.True(water.IsBlockConnected(11, 1));
         Assert.False(water.IsBlockConnected(7, 1));
         Assert.Equal(water._color.b, Play.Plot(1, 9)._heatMapBackground.color.b);
+        game.Do("click Routes", "click Bulldozer");
+        Assert.False(game.Shown("Réseau Eau") || game.Find("Équipements").GetComponent<Toggle>().isOn);
         Assert.Empty(Play.Problems);
     }
 
@@ -286,6 +293,8 @@ public class JobTests
         Assert.True(game.Shown("Fermer la vue"));
         game.Do("click Fermer la vue");
         Assert.True(game.Shown("Vue piéton"));
+        game.Do("click Vue piéton", "click Piéton");
+        Assert.False(game.Shown("Fermer la vue"));
     }
 }
 
@@ -339,6 +348,7 @@ public class SceneLifeAndToolkitTests
 
         game.Do("click Module 4", "click Choix 3", "click Valider");
         Assert.Equal("180", Play.Text("CostCopy"));
+        Assert.Null(TooltipCanvasShown());
     }
 
     static string TooltipCanvasShown()

@@ -94,6 +94,9 @@ public class ConstructionRuleTests
         game.Do("click Choix bonus 3");
         Assert.Equal(new[] { "B_COMPOST", "B_GREENROOF", "B_BADWALL" }, housing.Boni.Select(b => b._id));
         Assert.Contains(housing.ModulesAndBoni, m => m._id == "B_BADWALL");
+
+        game.Do("click Choix bonus 5", "click Choix bonus 7");
+        Assert.True(game.Shown("Bonus 5"));
     }
 
     [Fact]
@@ -359,6 +362,12 @@ public class SaveRuleTests
         Object.FindObjectOfType<SaveStore>().m_ImageFileEvent.AddListener(t => received = t);
         game.Do("pick image " + image, "frames 1");
         Assert.Equal(Screen.width, received.width);
+        game.Do("pick image " + text, "frames 1");
+        Assert.Equal(8, received.width);
+
+        File.WriteAllText(text, "Bonsoir");
+        game.Do("click Menu", "click Commencer", "pick text " + text, "frames 1");
+        Assert.Equal("Bonsoir", Play.Text("ImportedText"));
 
         Assert.True(Object.FindObjectOfType<SaveStore>().ExportFile("export", "{}"));
         Assert.Equal("{}", File.ReadAllText(Path.Combine(Application.persistentDataPath, "export.save")));

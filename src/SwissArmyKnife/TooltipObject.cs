@@ -4,7 +4,8 @@ using UnityEngine.EventSystems;
 namespace SwissArmyKnife
 {
     /// <summary>
-    /// Shows its tooltip, and its coins when not 0, on the tooltip canvas while the pointer is on it.
+    /// Shows its tooltip, and its coins when not 0, on the tooltip canvas while the pointer is on it
+    /// and it is enabled.
     /// </summary>
     public class TooltipObject : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
@@ -19,6 +20,14 @@ namespace SwissArmyKnife
         public void OnPointerExit(PointerEventData eventData)
         {
             Singleton<TooltipCanvas>.Instance.Hide(this);
+        }
+
+        void OnDisable()
+        {
+            if (Singleton<TooltipCanvas>.Instance != null)
+            {
+                Singleton<TooltipCanvas>.Instance.Hide(this);
+            }
         }
     }
 }

@@ -156,10 +156,15 @@ namespace UnityEngine
 
         public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 
-        /// <summary>Decoded by StbImageSharp; rows are turned bottom-up as the engine keeps them.</summary>
+        /// <summary>
+        /// Decoded by StbImageSharp; rows are turned bottom-up as the engine keeps them. Data that is
+        /// not an image gives a blank 8 by 8 placeholder.
+        /// </summary>
         public void LoadImageIntoTexture(Texture2D texture)
         {
-            StbImageSharp.ImageResult image = StbImageSharp.ImageResult.FromMemory(m_Bytes, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+            StbImageSharp.ImageResult image;
+            try { image = StbImageSharp.ImageResult.FromMemory(m_Bytes, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
+            catch (Exception) { texture.Reinitialize(8, 8); return; }
             texture.Reinitialize(image.Width, image.Height);
             for (int y = 0; y < image.Height; y++)
                 for (int x = 0; x < image.Width; x++)

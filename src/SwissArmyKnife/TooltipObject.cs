@@ -24,10 +24,7 @@ namespace SwissArmyKnife
 
         void OnDisable()
         {
-            if (Singleton<TooltipCanvas>.Instance != null)
-            {
-                Singleton<TooltipCanvas>.Instance.Hide(this);
-            }
+            Singleton<TooltipCanvas>.Instance.Hide(this);
         }
     }
 }

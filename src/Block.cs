@@ -136,12 +136,19 @@ public class Block : MonoBehaviour {
 
 
 	/// <summary>
-	/// Redraws every block with its last value so the newly chosen gradient row takes effect.
+	/// Redraws every block with its last value so the newly chosen gradient row takes effect; a
+	/// hidden map stays hidden and a shown cash label stays shown.
 	/// </summary>
 	public static void OnColorblindModChanged() {
 		Block[] blocks = FindObjectsOfType<Block>();
 		foreach (Block block in blocks) {
+			bool shown = block._heatMapBackground != null && block._heatMapBackground.gameObject.activeSelf;
+			bool cashShown = block._cashGroup != null && block._cashGroup.activeSelf;
 			block.DisplayValue01(block._lastValue, block._lastInvalid);
+			block.ShowHeatmap(shown);
+			if (cashShown) {
+				block.DisplayCash();
+			}
 		}
 	}
 

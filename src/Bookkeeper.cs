@@ -79,9 +79,8 @@ public class Bookkeeper : Singleton<Bookkeeper>
     private void SetValue(ref float variable, string valueAsString)
     {
         float value;
-        // Parsed with the current culture, so the decimal separator depends on the machine's
-        // locale.
-        if (float.TryParse(valueAsString.Trim(), out value))
+        // Parsed with the invariant culture, so the decimal separator is a dot on every machine.
+        if (float.TryParse(valueAsString.Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
         {
             variable = value;
         }

@@ -108,6 +108,8 @@ public class CircleLayoutGroup : LayoutGroup
 	private List<Vector2> ComputeCircles()
 	{
 		List<Vector2> centerPoints = new List<Vector2> ();
+		// One ring, or a single centred child, plus half a cell; ComputeDiskFor sets its own.
+		_overallRadius = _activeChildren.Count > 0 ? ComputeCircleRadiusFor (_activeChildren.Count) + _cellSize * 0.5f : 0f;
 		if (_activeChildren.Count == 0)
 		{
 			return centerPoints;

@@ -789,7 +789,10 @@ public class Construction : MonoBehaviour {
 				// Non-bonus modules fill slots in the order they appear in the list. The pointer
 				// only moves past a slot that already matches or was swapped. A swap that breaks
 				// the min or max rules leaves the slot alone, and the next module tries that same
-				// slot.
+				// slot. Modules left over once every slot is passed are skipped.
+				if(toggledModuleIndex == _modulesPerSlot.Length) {
+					continue;
+				}
 				var oldPrefab = _modulesPerSlot[toggledModuleIndex];
 				if(oldPrefab == module) {
 					// nothing to do, increment pointer

@@ -44,17 +44,15 @@ public class ConstructionInterface : SwissArmyKnife.Singleton<ConstructionInterf
 				return;
 			}
 
-			// Leaving Building mode destroys the unplaced ghost; the bulldozer is shared and only
-			// hidden elsewhere, never destroyed here.
+			// Leaving Building or Road mode destroys the unplaced ghost; the bulldozer is shared and
+			// only hidden elsewhere, never destroyed here.
 			ConstructionMode oldMode = _mode;
 			switch(oldMode) {
 				case ConstructionMode.Building:
+				case ConstructionMode.Road:
 				if(_constructionImCurrentlyPlacing != null) {
 					Destroy(_constructionImCurrentlyPlacing.gameObject);
 				}
-				break;
-
-				case ConstructionMode.Road:
 				break;
 
 				case ConstructionMode.Underground:

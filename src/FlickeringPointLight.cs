@@ -26,8 +26,9 @@ public class FlickeringPointLight : MonoBehaviour {
 			_timer = Random.Range(_minFlickerInterval, _maxFlickerInterval);
 			GetComponent<Light>().intensity = Random.Range(_baseIntensity * (1 - _maxFlicker), _baseIntensity * (1 + _maxFlicker));
 			// The base is converted from local space each time, so the jitter follows a moving
-			// parent and never drifts.
-			transform.position = transform.parent.TransformPoint(_baseLocalPosition) + Random.insideUnitSphere * _maxDisplacement;
+			// parent and never drifts; at the scene root the local position is the world one.
+			Vector3 basePosition = transform.parent != null ? transform.parent.TransformPoint(_baseLocalPosition) : _baseLocalPosition;
+			transform.position = basePosition + Random.insideUnitSphere * _maxDisplacement;
 	   }
    }
 }

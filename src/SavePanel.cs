@@ -28,6 +28,7 @@ public class SavePanel : Singleton<SavePanel>
 				// names.
 				foreach (GameObject b in _currentButtons)
 						Destroy (b);
+				_currentButtons.Clear ();
 				foreach (string name in saveNames) {
 						GameObject currentButtonObj = Instantiate (SaveButton);
 						currentButtonObj.transform.SetParent (Parent, false);

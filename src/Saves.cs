@@ -98,11 +98,14 @@ public class Saves : Saves<DistrictSave, Saves>
 		#region Load DistricSave
 		internal static void LoadDistrict (string id)
 		{
-				// A second load request is ignored while one is running.
+				// A second load request is ignored while one is running. A save that cannot be read
+				// starts no loading, so the district stays and later requests still load.
 				if (!_isWorking) {
-						_isWorking = true;
 						DistrictSave districtSave = Load (id);
-						SingletonPersistent<Saves>.Instance.StartCoroutine (AsyncLoading (districtSave));
+						if (districtSave != null) {
+								_isWorking = true;
+								SingletonPersistent<Saves>.Instance.StartCoroutine (AsyncLoading (districtSave));
+						}
 				}
 		}
 

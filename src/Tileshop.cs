@@ -109,8 +109,8 @@ public class Tileshop : Singleton<Tileshop>
         // Split data in lines and fields
         string[] lines = data.Split('\n');
 
-        // The second line holds the variable names
-        string[] variableNames = lines[1].Split('\t');
+        // The second line holds the variable names; a Windows line end is dropped from the last.
+        string[] variableNames = lines[1].TrimEnd('\r').Split('\t');
 
         // Skip the first two lines, start at the 3rd one
         for (int i = 2; i < lines.Length; ++i)

@@ -103,10 +103,13 @@ public class UIModuleDisplay : MonoBehaviour
 
     public void OnModuleButtonClicked(int index)
     {
-        // Restores the sprite of the previous selection's first slot before marking the new one.
+        // Restores the sprites of the previous selection's slots before marking the new one.
         if (this._firstSelectedModuleIndex != -1)
         {
-            _moduleButtons[_firstSelectedModuleIndex].GetComponent<Image>().sprite = _construction.ModulesPerSlot[_firstSelectedModuleIndex]._sprite;
+            for (int i = _firstSelectedModuleIndex; i <= _lastSelectedModuleIndex; i++)
+            {
+                _moduleButtons[i].GetComponent<Image>().sprite = _construction.ModulesPerSlot[i]._sprite;
+            }
         }
         // Slots in triplets are edited three at a time: index 7 with 3 triplets selects slots 6 to
         // 8; slots past the triplets are single.

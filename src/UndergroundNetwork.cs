@@ -245,13 +245,16 @@ public class UndergroundNetwork : MonoBehaviour {
     }
 
     /// <summary>
-    /// Removes every connection child, including inactive ones, before creating a fresh grid. Node
-    /// children are not removed here.
+    /// Removes every connection and node child, including inactive ones, before creating a fresh
+    /// grid.
     /// </summary>
     public void Rebuild() {
         var oldConnections = gameObject.GetComponentsInChildren<UndergroundConnection>(true);
         foreach (var oldConnection in oldConnections) {
             DestroyImmediate(oldConnection.gameObject);
+        }
+        foreach (var oldNode in gameObject.GetComponentsInChildren<UndergroundNode>(true)) {
+            DestroyImmediate(oldNode.gameObject);
         }
 
         InitializeConnections();

@@ -192,6 +192,8 @@ public class JobTests
         game.Do("click Daltonien");
         Assert.True(Play.Plot(1, 1)._heatMapBackground.gameObject.activeSelf);
         Assert.False(Play.Plot(1, 3)._heatMapBackground.gameObject.activeSelf);
+        game.Do("click Cartes visibles", "click Daltonien");
+        Assert.False(Play.Plot(1, 1)._heatMapBackground.gameObject.activeSelf);
         Assert.Empty(Play.Problems);
     }
 
@@ -214,15 +216,20 @@ public class JobTests
     public void SavedDistrictIsListedAndLoadedBack()
     {
         Game game = Play.District();
+        string folder = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Sauvegardes")).FullName;
+        File.WriteAllText(Path.Combine(folder, "Quartier_vide.save"), "");
         game.Do("click Info@1,1", "click Modifier", "click Module 1", "click Choix 3", "click Valider",
             "click Bâtiments", "click Parc", "point 3 5", "mouse", "click Variante suivante", "click Construire",
             "click Routes", "click Bulldozer", "point 1 4", "mouse",
             "click Équipements", "click Réseau Eau", "point 0 11", "mouse", "point 1 10", "mouse", "click Sauvegarder");
         Assert.Contains("Quartier sauvegardé", game.Show());
-        string name = Saves.AllNames.Single();
+        string name = Saves.AllNames.Single(n => n != "vide");
         int parkCash = Play.Plot(3, 5).SpentCash;
 
-        game.Do("click Menu", "frames 20", "click Commencer", "frames 20", "click Ouvrir", "click " + name, "frames 100");
+        game.Do("click Menu", "frames 20", "click Commencer", "frames 20", "click Ouvrir", "click vide", "frames 20");
+        Assert.Contains(Play.Problems, p => p.Contains("Quartier_vide.save\" is empty"));
+        Play.Problems.Clear();
+        game.Do("click " + name, "frames 100");
 
         Construction loaded = Play.Plot(1, 1).Construction;
         Assert.Equal("B_HOUSING", loaded._id);
@@ -308,6 +315,9 @@ public class SceneLifeAndToolkitTests
         var intensities = Enumerable.Range(0, 10).Select(i => { game.Frame(); return lamp.intensity; }).ToList();
         Assert.True(intensities.Distinct().Count() > 1);
         Assert.All(intensities, i => Assert.InRange(i, 2f * 0.7f, 2f * 1.3f));
+        Transform rootLamp = new GameObject("Lamp at the root", typeof(Light), typeof(FlickeringPointLight)).transform;
+        game.Do("frames 10");
+        Assert.InRange(rootLamp.position.magnitude, 0.0001f, 0.1f);
         TrafficLight[] lights = Object.FindObjectsOfType<TrafficLight>();
         Assert.True(lights[0]._redLight.enabled && !lights[0]._greenLight.enabled);
         Assert.True(lights[1]._greenLight.enabled && !lights[1]._redLight.enabled);
@@ -318,6 +328,7 @@ public class SceneLifeAndToolkitTests
         Assert.Equal(0.0008f * (bubble.position - Camera.main.transform.position).magnitude, bubble.localScale.x, 3);
         Transform ring = bubble.FindChild("Content").FindChild("Modules");
         Assert.All(Enumerable.Range(0, 6), i => Assert.Equal(60f, ((RectTransform)ring.GetChild(i)).anchoredPosition.magnitude, 2));
+        Assert.Equal(2 * (60f + 25f), ring.GetComponent<CircleLayoutGroup>().preferredWidth, 2);
 
         game.Do("click Modifier", "click Aucun bonus");
         Transform disk = bubble.FindChild("Content").FindChild("Bonus").FindChild("BonusChoice");

@@ -169,6 +169,11 @@ public class ConstructionRuleTests
         Game game = Play.District(1970);
         game.Do("click Info@1,1", "click Copier", "click Info@3,5", "click Modifier");
         Assert.False(game.Find("Coller").GetComponent<Button>().interactable);
+
+        game.Do("click Fermer la bulle", "click Info@7,9", "click Modifier", "click Module 1", "click Choix 2", "click Valider",
+            "click Info@7,9", "click Copier", "click Fermer la bulle", "click Info@3,9", "click Modifier", "click Coller", "click Valider");
+        Assert.Equal(new[] { "PLAYGROUND", "GARDEN" }, Play.Plot(3, 9).Construction.ModulesPerSlot.Select(m => m._id));
+        Assert.Empty(Play.Problems);
     }
 }
 
@@ -268,7 +273,11 @@ public class DistrictRuleTests
     [Fact]
     public void ModuleSettingsFillBlankFactorsWithOne()
     {
-        Play.District();
+        string settings = Path.Combine(Application.streamingAssetsPath, "SettingsModules.txt");
+        string text = File.ReadAllText(settings);
+        File.WriteAllText(settings, text.Replace("\n", "\r\n"));
+        try { Play.District(); } finally { File.WriteAllText(settings, text); }
+        Assert.Equal(1, Tileshop.Instance.GetModule("POOL")._neededNetworks);
         Module social = Tileshop.Instance.GetModule("H_SOCIAL");
         Assert.Equal(1f, social._energyConsumptionFactor);
         Assert.Equal(0f, social._noise);

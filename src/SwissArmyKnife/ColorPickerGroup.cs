@@ -20,6 +20,8 @@ namespace SwissArmyKnife
 						set {
 								_color = value;
 								if (_subscribers != null) {
+										// Destroyed subscribers are dropped before the message.
+										_subscribers.RemoveAll (gO => gO == null);
 										foreach (GameObject gO in _subscribers) {
 												// With DontRequireReceiver, subscribers without an
 												// OnColorChanged method are skipped silently.

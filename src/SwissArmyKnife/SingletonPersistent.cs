@@ -43,10 +43,10 @@ namespace SwissArmyKnife
             {
                 _instance = this as T;
             }
-            else
+            else if (_instance != this as T)
             {
-                // Unlike Singleton, any second Awake destroys its object, even one whose Instance
-                // was set by a lazy lookup before it awoke.
+                // A duplicate destroys its object; the instance a lazy lookup set before it awoke
+                // is kept.
                 Destroy(gameObject);
                 return;
             }

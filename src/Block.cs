@@ -247,7 +247,7 @@ public class Block : MonoBehaviour {
 
 	public void PlaceEmptyTerrain() {
 		Construction tc =
-			Instantiate(Singleton<Tileshop>.Instance._emptyTerrainPrefab);
+			Instantiate(Tileshop.Instance._emptyTerrainPrefab);
 		tc.Visibility = Visibility.Real;
 		tc.Block = this;
 		tc.transform.position = transform.position;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SwissArmyKnife;
 
 
 public class CameraRotationControl : MonoBehaviour {
@@ -20,7 +19,7 @@ public class CameraRotationControl : MonoBehaviour {
 	public void OnButtonUp() {
 		// Releasing hides the rotation arrow.
 		_buttonActive = false;
-		Singleton<CameraControl>.Instance.EndRotation();
+		CameraControl.Instance.EndRotation();
 	}
 
 
@@ -28,7 +27,7 @@ public class CameraRotationControl : MonoBehaviour {
 	public void OnButtonClick() {
 		switch (TriggerAction) {
 			case Action.Reset:
-				Singleton<CameraControl>.Instance.ResetRotation();
+				CameraControl.Instance.ResetRotation();
 				break;
 		}
 	}
@@ -45,10 +44,10 @@ public class CameraRotationControl : MonoBehaviour {
 
 		switch(TriggerAction) {
 			case Action.RotateLeft:
-				Singleton<CameraControl>.Instance.RotateLeft();
+				CameraControl.Instance.RotateLeft();
 				break;
 			case Action.RotateRight:
-				Singleton<CameraControl>.Instance.RotateRight();
+				CameraControl.Instance.RotateRight();
 				break;
 			default:
 				break;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SwissArmyKnife;
 using UnityEngine;
 
 [RequireComponent(typeof(Tile))]
@@ -292,7 +291,7 @@ public class Construction : MonoBehaviour {
 		if(this == _selectedConstruction) {
 			return;
 		}
-		Singleton<CameraControl>.Instance.AutoScrollTo(_popupAnchor.transform.position);
+		CameraControl.Instance.AutoScrollTo(_popupAnchor.transform.position);
 		if(_selectedConstruction != null) {
 			_selectedConstruction.Unselect();
 		}
@@ -331,7 +330,7 @@ public class Construction : MonoBehaviour {
 		// The old construction gets its block back before this one is destroyed, so the block
 		// never stays without a construction.
 		Destroy(gameObject);
-		Singleton<IngameInterface>.Instance.OnCityChanged();
+		IngameInterface.Instance.OnCityChanged();
 	}
 
 	public void AutoPopulate() {
@@ -604,7 +603,7 @@ public class Construction : MonoBehaviour {
 				
 				if(module._beds > 0) {
 					var h = HeatmapType.OccupationTenants;
-					var heatmap = Singleton<HeatmapManager>.Instance.GetHeatmap(h);
+					var heatmap = HeatmapManager.Instance.GetHeatmap(h);
 					var value = heatmap.Value(Block.Line, Block.Row);
 					var occupation = Mathf.RoundToInt(value * 100);
 					counters.Add(Localized.Text("#" + module._id, "blue") + "\nOccupé à " + occupation + "%");

@@ -193,7 +193,7 @@ public class ConstructionInterface : SwissArmyKnife.Singleton<ConstructionInterf
 		// While the pointer is over UI, targeting is cleared so clicks on buttons do not build;
 		// hovering a bubble tooltip is the exception and lets the ray through.
 		if(UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) {
-			if(!SwissArmyKnife.Singleton<SwissArmyKnife.TooltipCanvas>.Instance.CurrentObject || SwissArmyKnife.Singleton<SwissArmyKnife.TooltipCanvas>.Instance.CurrentObject.tag != "Bubble") {
+			if(!SwissArmyKnife.TooltipCanvas.Instance.CurrentObject || SwissArmyKnife.TooltipCanvas.Instance.CurrentObject.tag != "Bubble") {
 				TargettedBlock = null;
 				UndergroundConnection.TargettedConnection = null;
 				_colliderToIgnore = null;
@@ -316,7 +316,7 @@ public class ConstructionInterface : SwissArmyKnife.Singleton<ConstructionInterf
 	/// </summary>
 	void PlaceRoad() {
 		int cost = _constructionImCurrentlyPlacing.ComputeConstructionCost();
-		if(!SwissArmyKnife.Singleton<Bookkeeper>.Instance.Pay(cost)) {
+		if(!Bookkeeper.Instance.Pay(cost)) {
 			return;
 		}
 
@@ -367,7 +367,7 @@ public class ConstructionInterface : SwissArmyKnife.Singleton<ConstructionInterf
 	/// payment fails.
 	/// </summary>
 	void ToggleConnection(UndergroundConnection connection) {
-		if( SwissArmyKnife.Singleton<Bookkeeper>.Instance.Pay(connection.Network._modificationCostPerSegment)) {
+		if( Bookkeeper.Instance.Pay(connection.Network._modificationCostPerSegment)) {
 			connection.IsActive = !connection.IsActive;
 			_colliderToIgnore = connection.GetComponent<Collider>();
 			UndergroundConnection.TargettedConnection = null;

@@ -29,18 +29,18 @@ public class IngameInterface : Singleton<IngameInterface>
     /// </summary>
     public void OnCityChanged()
     {
-        Singleton<HeatmapManager>.Instance.ClearHeatmaps();
-        Singleton<InfoPanel>.Instance.RefreshDisplay();
+        HeatmapManager.Instance.ClearHeatmaps();
+        InfoPanel.Instance.RefreshDisplay();
     }
 
     public void Reset()
     {
-        Singleton<ConstructionInterface>.Instance.Reset();
+        ConstructionInterface.Instance.Reset();
     }
 
     public void HideALlNetworks()
     {
-        foreach (UndergroundNetwork network in Singleton<District>.Instance._undergroundnetworksbyType)
+        foreach (UndergroundNetwork network in District.Instance._undergroundnetworksbyType)
         {
             network.gameObject.SetActive(false);
         }
@@ -48,7 +48,7 @@ public class IngameInterface : Singleton<IngameInterface>
 
     public void ShowNetwork(UndergroundNetworkType type, bool interactive, float alpha)
     {
-        UndergroundNetwork network = Singleton<District>.Instance._undergroundnetworksbyType[(int)type];
+        UndergroundNetwork network = District.Instance._undergroundnetworksbyType[(int)type];
         network.gameObject.SetActive(true);
         network.SetInteractive(interactive);
         network.SetAlpha(alpha);
@@ -56,10 +56,10 @@ public class IngameInterface : Singleton<IngameInterface>
 
     public void OnUndergroundModeSelected()
     {
-        Singleton<ConstructionInterface>.Instance.InitUndergroundMode();
+        ConstructionInterface.Instance.InitUndergroundMode();
         HideALlNetworks();
         ShowNetwork(SelectedNetworkType, true, 1f);
-        Singleton<HeatmapManager>.Instance.DisplayNetworkMap(Singleton<District>.Instance._undergroundnetworksbyType[(int)SelectedNetworkType]);
+        HeatmapManager.Instance.DisplayNetworkMap(District.Instance._undergroundnetworksbyType[(int)SelectedNetworkType]);
     }
 
     /// <summary>
@@ -77,9 +77,9 @@ public class IngameInterface : Singleton<IngameInterface>
         }
         _equipmentToggle.isOn = false;
         HideALlNetworks();
-        if (Singleton<ConstructionInterface>.Instance.Mode == ConstructionMode.Underground)
+        if (ConstructionInterface.Instance.Mode == ConstructionMode.Underground)
         {
-            Singleton<ConstructionInterface>.Instance.InitDefaultMode();
+            ConstructionInterface.Instance.InitDefaultMode();
         }
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SwissArmyKnife;
 using System.Collections.Generic;
 using System.Linq;
 using System;
@@ -91,7 +90,7 @@ public class Saves : Saves<DistrictSave, Saves>
 				districtSave.Save ();
 				// Started on the persistent Saves instance, so it does not depend on SavePanel's
 				// gameObject being active.
-				SingletonPersistent<Saves>.Instance.StartCoroutine (SavePanel.Instance.DisplayFeedback ());
+				Instance.StartCoroutine (SavePanel.Instance.DisplayFeedback ());
 		}
 
 		#endregion
@@ -104,7 +103,7 @@ public class Saves : Saves<DistrictSave, Saves>
 						DistrictSave districtSave = Load (id);
 						if (districtSave != null) {
 								_isWorking = true;
-								SingletonPersistent<Saves>.Instance.StartCoroutine (AsyncLoading (districtSave));
+								Instance.StartCoroutine (AsyncLoading (districtSave));
 						}
 				}
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SwissArmyKnife;
 
 [RequireComponent(typeof(Bubble))]
 public class UIBuildingBubble : UIModuleDisplay
@@ -88,7 +87,7 @@ public class UIBuildingBubble : UIModuleDisplay
                         case LegalStatus.Normal:
                             _modifyButton.SetActive(true);
                             _deleteButtons.SetActive(true);
-                            _deleteButtons.GetComponent<CanvasGroup>().interactable = Singleton<Bookkeeper>.Instance.CanPay(_construction.DestructionCost);
+                            _deleteButtons.GetComponent<CanvasGroup>().interactable = Bookkeeper.Instance.CanPay(_construction.DestructionCost);
                             _dontDestroy.SetActive(false);
                             _dontDestroyOrModify.SetActive(false);
                             break;
@@ -107,7 +106,7 @@ public class UIBuildingBubble : UIModuleDisplay
                         case LegalStatus.DontModify:
                             _modifyButton.SetActive(false);
                             _deleteButtons.SetActive(true);
-                            _deleteButtons.GetComponent<CanvasGroup>().interactable = Singleton<Bookkeeper>.Instance.CanPay(_construction.DestructionCost);
+                            _deleteButtons.GetComponent<CanvasGroup>().interactable = Bookkeeper.Instance.CanPay(_construction.DestructionCost);
                             _dontDestroy.SetActive(false);
                             _dontDestroyOrModify.SetActive(false);
                             break;
@@ -208,7 +207,7 @@ public class UIBuildingBubble : UIModuleDisplay
         {
             UndergroundNetworkType ntype = (UndergroundNetworkType)i;
 
-            if (!Singleton<District>.Instance._undergroundnetworksbyType[i].IsBlockConnected(_construction._block.Row, _construction._block.Line) && _construction.NeedsNetwork(ntype))
+            if (!District.Instance._undergroundnetworksbyType[i].IsBlockConnected(_construction._block.Row, _construction._block.Line) && _construction.NeedsNetwork(ntype))
             {
                 this._networkWarningsPerType[i].SetActive(true);
                 canConnect = false;
@@ -225,12 +224,12 @@ public class UIBuildingBubble : UIModuleDisplay
                 UpdateConstructionCost();
                 // Construct needs both enough money and every required network connected to the
                 // block.
-                this._constructButton.interactable = Singleton<Bookkeeper>.Instance.CanPay(_cost) && canConnect;
+                this._constructButton.interactable = Bookkeeper.Instance.CanPay(_cost) && canConnect;
                 break;
 
             case BubbleMode.Modifying:
                 UpdatModificationCost();
-                this._validateButton.interactable = Singleton<Bookkeeper>.Instance.CanPay(_cost) && canConnect;
+                this._validateButton.interactable = Bookkeeper.Instance.CanPay(_cost) && canConnect;
                 break;
         }
 
@@ -306,7 +305,7 @@ public class UIBuildingBubble : UIModuleDisplay
     {
         // Pay returns false when funds are short, leaving the construction unpaid; the city
         // refresh runs either way.
-        if (Singleton<Bookkeeper>.Instance.Pay(_cost))
+        if (Bookkeeper.Instance.Pay(_cost))
         {
             _construction.Visibility = Visibility.Real;
             Mode = BubbleMode.Locked;
@@ -315,9 +314,9 @@ public class UIBuildingBubble : UIModuleDisplay
             // Block spending tracks everything paid on it, including demolition.
             _construction.Block.SpentCash += _cost;
 
-            Singleton<ConstructionInterface>.Instance.ValidateConstruction();
+            ConstructionInterface.Instance.ValidateConstruction();
         }
-        Singleton<IngameInterface>.Instance.OnCityChanged();
+        IngameInterface.Instance.OnCityChanged();
     }
 
     public void OnAbandonClicked()
@@ -333,7 +332,7 @@ public class UIBuildingBubble : UIModuleDisplay
         _construction.MemorizeStateBeforeModification();
         Mode = BubbleMode.Modifying;
         Repopulate();
-        Singleton<IngameInterface>.Instance.OnCityChanged();
+        IngameInterface.Instance.OnCityChanged();
     }
 
     public void OnDestroyClicked()
@@ -349,9 +348,9 @@ public class UIBuildingBubble : UIModuleDisplay
     {
         // Checked with CanPay before paying so the block is not emptied when the budget is short.
         int deconstructionCost = _construction.DestructionCost;
-        if (Singleton<Bookkeeper>.Instance.CanPay(deconstructionCost))
+        if (Bookkeeper.Instance.CanPay(deconstructionCost))
         {
-            Singleton<Bookkeeper>.Instance.Pay(deconstructionCost);
+            Bookkeeper.Instance.Pay(deconstructionCost);
             _construction.Block.SpentCash += deconstructionCost;
             // Terrain is placed before the construction object is destroyed, leaving the block
             // never empty.
@@ -359,12 +358,12 @@ public class UIBuildingBubble : UIModuleDisplay
 
             Destroy(_construction.gameObject);
         }
-        Singleton<IngameInterface>.Instance.OnCityChanged();
+        IngameInterface.Instance.OnCityChanged();
     }
 
     public void OnValidateClicked()
     {
-        if (Singleton<Bookkeeper>.Instance.Pay(_cost))
+        if (Bookkeeper.Instance.Pay(_cost))
         {
             _moduleSelectionBox.SetActive(false);
             this._bonusSelectionBox.SetActive(false);
@@ -374,7 +373,7 @@ public class UIBuildingBubble : UIModuleDisplay
         }
         // Deselect runs even if payment failed, while the mode stays Modifying.
         _construction.Unselect();
-        Singleton<IngameInterface>.Instance.OnCityChanged();
+        IngameInterface.Instance.OnCityChanged();
     }
 
     public void OnAbandonModificationClicked()

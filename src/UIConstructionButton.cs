@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SwissArmyKnife;
 
 /// <summary>
 /// Toggle in the construction panel that starts placement of one prefab.
@@ -35,7 +34,7 @@ public class UIConstructionButton : MonoBehaviour
             {
                 // Equipment-mode buttons also turn equipment mode off once a construction is
                 // chosen.
-                Singleton<IngameInterface>.Instance.OnEquipmentModeSelected(false);
+                IngameInterface.Instance.OnEquipmentModeSelected(false);
             }
         }
         

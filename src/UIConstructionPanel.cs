@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SwissArmyKnife;
 
 /// <summary>
 /// Lists road or building prefabs as toggles and, for roads, shows module slots of the placed
@@ -18,7 +17,7 @@ public class UIConstructionPanel : UIModuleDisplay
 
     void Start()
     {
-        Construction[] prefabs = _isRoadPanel ? Singleton<Tileshop>.Instance._roadPrefabs : Singleton<Tileshop>.Instance._buildingPrefabs;
+        Construction[] prefabs = _isRoadPanel ? Tileshop.Instance._roadPrefabs : Tileshop.Instance._buildingPrefabs;
         // The first button in the scene is reused for index 0; later ones are clones parented by
         // construction type, and index 0 keeps its scene parent.
         for (int i = 0; i < prefabs.Length; i++)
@@ -57,14 +56,14 @@ public class UIConstructionPanel : UIModuleDisplay
     {
         if (_isRoadPanel)
         {
-            _construction = Singleton<ConstructionInterface>.Instance.InitRoadMode(constructionPrefab);
+            _construction = ConstructionInterface.Instance.InitRoadMode(constructionPrefab);
             // Prefab references become instance references before the module subpanel edits them.
             _construction.ReplacereferenestoPrefabsByReferencestoInstances();
             OpenModuleSubpanel(_construction);
         }
         else
         {
-            _construction = Singleton<ConstructionInterface>.Instance.InitBuildingMode(constructionPrefab);
+            _construction = ConstructionInterface.Instance.InitBuildingMode(constructionPrefab);
         }
     }
 
@@ -73,14 +72,14 @@ public class UIConstructionPanel : UIModuleDisplay
     /// </summary>
     public void OnDeletePressed(bool on)
     {
-        Singleton<IngameInterface>.Instance.OnEquipmentModeSelected(false);
+        IngameInterface.Instance.OnEquipmentModeSelected(false);
         if (on)
         {
             if (_modulesSubpanel != null)
             {
                 _modulesSubpanel.SetActive(false);
             }
-            Singleton<ConstructionInterface>.Instance.InitDeleteRoadMode();
+            ConstructionInterface.Instance.InitDeleteRoadMode();
         }
     }
 
@@ -95,7 +94,7 @@ public class UIConstructionPanel : UIModuleDisplay
     public void OnPanelClosed()
     {
         GetComponent<ToggleGroup>().SetAllTogglesOff();
-        Singleton<ConstructionInterface>.Instance.InitDefaultMode();
+        ConstructionInterface.Instance.InitDefaultMode();
         if (_modulesSubpanel != null)
         {
             _modulesSubpanel.SetActive(false);

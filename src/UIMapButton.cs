@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SwissArmyKnife;
 
 public class UIMapButton : MonoBehaviour
 {
@@ -17,7 +16,7 @@ public class UIMapButton : MonoBehaviour
     /// </summary>
     public void Start()
     {
-        HeatmapParameters parameters = Singleton<HeatmapManager>.Instance.GetParametersForType(_heatmapType);
+        HeatmapParameters parameters = HeatmapManager.Instance.GetParametersForType(_heatmapType);
 
         _iconEcology.gameObject.SetActive(_heatmapType == HeatmapType.Ecology || parameters._weightsDurabilities[0] != 0);
         _iconEconomy.gameObject.SetActive(_heatmapType == HeatmapType.Economy || parameters._weightsDurabilities[1] != 0);
@@ -28,7 +27,7 @@ public class UIMapButton : MonoBehaviour
     {
         if (on)
         {
-            Singleton<HeatmapManager>.Instance.DisplayHeatmap(_heatmapType);
+            HeatmapManager.Instance.DisplayHeatmap(_heatmapType);
         }
     }
 

@@ -9,8 +9,8 @@ public class UndergroundNetworkToggle : MonoBehaviour {
     /// </summary>
     public void OnToggled(bool on) {
         if(on) {
-            SwissArmyKnife.Singleton<IngameInterface>.Instance.SelectedNetworkType = _networktype;
-            SwissArmyKnife.Singleton<IngameInterface>.Instance.OnUndergroundModeSelected();
+            IngameInterface.Instance.SelectedNetworkType = _networktype;
+            IngameInterface.Instance.OnUndergroundModeSelected();
         }
     }
 }

@@ -35,13 +35,13 @@ namespace SwissArmyKnife
 
         private void OnCursorEnter()
         {
-            Singleton<SmartCursor>.Instance.SetCursor(_cursorID, SmartCursor.Priority.Mouseover);
+            SmartCursor.Instance.SetCursor(_cursorID, SmartCursor.Priority.Mouseover);
         }
 
         private void OnCursorExit()
         {
             // Clears only the Mouseover priority and leaves other cursor requests in place.
-            Singleton<SmartCursor>.Instance.ClearCursor(SmartCursor.Priority.Mouseover);
+            SmartCursor.Instance.ClearCursor(SmartCursor.Priority.Mouseover);
         }
     }
 }

@@ -14,17 +14,17 @@ namespace SwissArmyKnife
 
         public void OnPointerEnter(PointerEventData eventData)
         {
-            Singleton<TooltipCanvas>.Instance.Show(this);
+            TooltipCanvas.Instance.Show(this);
         }
 
         public void OnPointerExit(PointerEventData eventData)
         {
-            Singleton<TooltipCanvas>.Instance.Hide(this);
+            TooltipCanvas.Instance.Hide(this);
         }
 
         void OnDisable()
         {
-            Singleton<TooltipCanvas>.Instance.Hide(this);
+            TooltipCanvas.Instance.Hide(this);
         }
     }
 }

@@ -186,7 +186,7 @@ public class CircleLayoutGroup : LayoutGroup
 		{
 			return 0;
 		}
-		float alpha = Mathf.PI / (float)numberOfElements;
+		float alpha = Mathf.PI / numberOfElements;
 		// Neighbours on a ring of n points are 2R·sin(π/n) apart. With n = 6 and spacing 60, R =
 		// 30 / 0.5 = 60.
 		float R = _centerDistance * 0.5f / Mathf.Sin (alpha);

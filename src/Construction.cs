@@ -125,7 +125,7 @@ public class Construction : MonoBehaviour {
 			if (transform.parent == null) {
 				print("Construction " + name + " is not in district.");
 			}
-			District district = ((Transform) transform.parent).GetComponent<District>();
+			District district = transform.parent.GetComponent<District>();
 
 			Vector3 posInDistrictSpace = transform.position - district._firstBlock.transform.position;
 			// Blocks sit half a unit apart, so each local offset is doubled and shifted by one: an
@@ -145,7 +145,7 @@ public class Construction : MonoBehaviour {
 		{
 			case ConstructionType.Building: 
 			case ConstructionType.Terrain: 
-				_bubble = (UIBuildingBubble) Instantiate(_bubblePrefab);
+				_bubble = Instantiate(_bubblePrefab);
 				_bubble.AttachTo(this);
 			break;
 		}
@@ -404,7 +404,7 @@ public class Construction : MonoBehaviour {
             DestroyImmediate(specter);
         }
 		
-		specter = Instantiate(model) as GameObject;
+		specter = Instantiate(model);
 		specter.transform.SetParent(transform);
 		specter.transform.position = model.transform.position;
 		specter.transform.rotation = model.transform.rotation;
@@ -526,7 +526,7 @@ public class Construction : MonoBehaviour {
 	}
 	
 	public Construction Clone() {
-		var constructionClone = Instantiate(this) as Construction;
+		var constructionClone = Instantiate(this);
         // This placeholder array is replaced in both branches below.
         constructionClone.ModulesPerSlot = new Module[_slots];
         // A prefab starts from its current variant's defaults, while a copy of a placed instance
@@ -602,8 +602,7 @@ public class Construction : MonoBehaviour {
 				sprites.Add(module._sprite);
 				
 				if(module._beds > 0) {
-					var h = HeatmapType.OccupationTenants;
-					var heatmap = HeatmapManager.Instance.GetHeatmap(h);
+					var heatmap = HeatmapManager.Instance.GetHeatmap(HeatmapType.OccupationTenants);
 					var value = heatmap.Value(Block.Line, Block.Row);
 					var occupation = Mathf.RoundToInt(value * 100);
 					counters.Add(Localized.Text("#" + module._id, "blue") + "\nOccupé à " + occupation + "%");

@@ -594,7 +594,7 @@ public class HeatmapManager : SwissArmyKnife.Singleton<HeatmapManager>
     /// A null range sums modules of every service range. Zero values are skipped because they would
     /// add nothing.
     /// </summary>
-    private Heatmap GetSignatureMap(HeatmapType type, System.Nullable<EffectRange> range = null)
+    private Heatmap GetSignatureMap(HeatmapType type, EffectRange? range = null)
     {
         Heatmap result = new Heatmap();
         for (int y = 0; y < District.HEIGHT; y++)
@@ -662,7 +662,7 @@ public class HeatmapManager : SwissArmyKnife.Singleton<HeatmapManager>
     /// Starts from One and multiplies. The values 1 and 0 are both skipped, so a module can never
     /// zero out a block.
     /// </summary>
-    private Heatmap GetMultiplicatorMap(HeatmapType type, System.Nullable<EffectRange> range = null)
+    private Heatmap GetMultiplicatorMap(HeatmapType type, EffectRange? range = null)
     {
         Heatmap result = Heatmap.One;
         for (int y = 0; y < District.HEIGHT; y++)
@@ -752,7 +752,7 @@ public class HeatmapManager : SwissArmyKnife.Singleton<HeatmapManager>
         return result;
     }
 
-    private Heatmap GetCapacityMap(System.Nullable<int> standing= null)
+    private Heatmap GetCapacityMap(int? standing= null)
     {
         Heatmap result = Heatmap.Zero;
         for (int y = 0; y < District.HEIGHT; y++)
@@ -768,7 +768,7 @@ public class HeatmapManager : SwissArmyKnife.Singleton<HeatmapManager>
                         {
                             // A null standing counts the beds of every module. Otherwise only
                             // modules whose standing equals the given one are counted.
-                            if (standing == null || module._standing == standing.GetValueOrDefault() && standing != null)
+                            if (standing == null || module._standing == standing)
                             {
                                 result.AddValue(module._beds,
                                                       y,
@@ -843,7 +843,7 @@ public class HeatmapManager : SwissArmyKnife.Singleton<HeatmapManager>
                         {
                             // This is the share of standing-1 modules. For example, 2 out of 5
                             // modules gives 0.4.
-                            result.SetValue((float)socialStanding / (float)total, y, x);
+                            result.SetValue((float)socialStanding / total, y, x);
                         }
                         else
                         {

@@ -30,8 +30,8 @@ public class InfoPanel : SwissArmyKnife.Singleton<InfoPanel>
 
         // Counts only modules that have beds. The share is rounded, and 0 is shown when there are
         // no apartments; below 25 the text turns red.
-        float totalBuildings = (float)CountAppartments(null);
-        float publicHousingBuildings = (float)CountAppartments(1);
+        float totalBuildings = CountAppartments(null);
+        float publicHousingBuildings = CountAppartments(1);
         int publicHousingpercent = totalBuildings > 0.0f ? Mathf.RoundToInt(100.0f * publicHousingBuildings / totalBuildings) : 0;
         _lowRentText.text = Localized.Text("#UI_PUBLIC_HOUSING", "blue").Replace("[1]", "" + publicHousingpercent);
         _lowRentText.color = publicHousingpercent < 25 ? Color.red : Color.black;
@@ -84,7 +84,7 @@ public class InfoPanel : SwissArmyKnife.Singleton<InfoPanel>
                         {
                             // Same standing filter as GetCapacityMap: null counts every module
                             // with beds.
-                            if (standing == null || module._standing == standing.GetValueOrDefault() && standing != null)
+                            if (standing == null || module._standing == standing)
                             {
                                 t++;
                             }

@@ -187,7 +187,7 @@ public class Saves : Saves<DistrictSave, Saves>
 														construction.ModulesPerSlot [m] = module;
 												} else {
 														// A missing module leaves its slot null.
-														Debug.LogError ("Module not found: " + blockSave.ModulesIds [m] + string.Empty);
+														Debug.LogError ("Module not found: " + blockSave.ModulesIds [m]);
 												}
 										}
 										//override list
@@ -198,7 +198,7 @@ public class Saves : Saves<DistrictSave, Saves>
 												if (bonus) {
 														construction.Boni.Add (bonus);
 												} else {
-														Debug.LogError ("Bonus not found: " + blockSave.BoniIds [m] + string.Empty);
+														Debug.LogError ("Bonus not found: " + blockSave.BoniIds [m]);
 												}
 										} 
 										construction.IsCustomized = true;

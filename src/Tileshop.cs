@@ -158,7 +158,7 @@ public class Tileshop : Singleton<Tileshop>
                     if (fi.FieldType == typeof(int)) fi.SetValue(module, (int)number);
                     else if (fi.FieldType == typeof(float)) fi.SetValue(module, number);
                     else if (fi.FieldType == typeof(EffectRange)) fi.SetValue(module, (EffectRange)(int)number);
-                    else if (fi.FieldType == typeof(bool)) fi.SetValue(module, (number != 0) ? true : false);
+                    else if (fi.FieldType == typeof(bool)) fi.SetValue(module, number != 0);
                     else
                         Debug.LogWarning("Field " + variableName + " has unhandled type " + fi.FieldType);
                 }

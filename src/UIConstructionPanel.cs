@@ -25,7 +25,7 @@ public class UIConstructionPanel : UIModuleDisplay
             UIConstructionButton button = _firstBuildingButton;
             if (i > 0)
             {
-                button = Instantiate(_firstBuildingButton) as UIConstructionButton;
+                button = Instantiate(_firstBuildingButton);
                 switch (prefabs[i]._type)
                 {
                     case ConstructionType.Building:

@@ -156,10 +156,10 @@ public class Construction : MonoBehaviour {
 
 		// This has to run after Awake has filled the slots, because it rewrites the slot, bonus
 		// and variant arrays to point at the shared module prototypes.
-		ReplacereferenestoPrefabsByReferencestoInstances();
+		ReplaceReferencesToPrefabsByReferencesToInstances();
 	}
 	
-	public void ReplacereferenestoPrefabsByReferencestoInstances() {
+	public void ReplaceReferencesToPrefabsByReferencesToInstances() {
 		
 		// this is needed to preserve the references between varias objects in Prefabs (because theu are cloned, refrences are lost)
 		if(_referencesReplaced) {

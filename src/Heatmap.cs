@@ -7,18 +7,18 @@ using UnityEngine;
 public class Heatmap
 {
 	private const int MaxLine = 11;
-	private const int MaxRegister = 15;
+	private const int MaxRow = 15;
 
 	private float[,] _values;
 	private bool[,] _invalidCases;
 
 	public Heatmap()
 	{
-		_values = new float[MaxLine, MaxRegister];
-		_invalidCases = new bool[MaxLine, MaxRegister];
+		_values = new float[MaxLine, MaxRow];
+		_invalidCases = new bool[MaxLine, MaxRow];
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 				_values[line, row] = 0.0f;
 	}
 
@@ -27,11 +27,11 @@ public class Heatmap
 	/// </summary>
 	public Heatmap(Heatmap original)
 	{
-		_values = new float[MaxLine, MaxRegister];
-		_invalidCases = new bool[MaxLine, MaxRegister];
+		_values = new float[MaxLine, MaxRow];
+		_invalidCases = new bool[MaxLine, MaxRow];
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 				_values[line, row] = original._values[line, row];
 	}
 
@@ -44,7 +44,7 @@ public class Heatmap
 			Heatmap hm = new Heatmap();
 
 			for (int line = 0; line < MaxLine; line++)
-				for (int row = 0; row < MaxRegister; row++)
+				for (int row = 0; row < MaxRow; row++)
 					hm._values[line, row] = 1.0f;
 
 			return hm;
@@ -88,12 +88,12 @@ public class Heatmap
 		float[,] copy = (float[,])_values.Clone();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 			{
 				float smeared = 0.0f;
 
 				for (int l = 0; l < MaxLine; l++)
-					for (int r = 0; r < MaxRegister; r++)
+					for (int r = 0; r < MaxRow; r++)
 					{
 						float xx = (row - r) * (row - r);
 						float yy = (line - l) * (line - l);
@@ -149,7 +149,7 @@ public class Heatmap
 		Heatmap result = new Heatmap();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 			{
 				// Zero capacity yields 0 and marks the cell invalid instead of dividing by zero.
 				if (capacity._values[line, row] == 0.0f)
@@ -172,7 +172,7 @@ public class Heatmap
 		Heatmap result = new Heatmap();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 			{
 				result._values[line, row] = Mathf.Min(h1._values[line, row], h2._values[line, row]);
 
@@ -200,7 +200,7 @@ public class Heatmap
 		Heatmap result = new Heatmap();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 			{
 				for (int i = 0; i < heatmaps.Length; i++)
 					singleHeatmapValues[i] = heatmaps[i]._values[line, row];
@@ -240,7 +240,7 @@ public class Heatmap
 		Heatmap result = new Heatmap();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 				result._values[line, row] = Mathf.Clamp01(_values[line, row]);
 
 		return result;
@@ -249,7 +249,7 @@ public class Heatmap
 	public void Clamp()
 	{
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 				_values[line, row] = Mathf.Clamp01(_values[line, row]);
 	}
 	public Heatmap Inverted()
@@ -257,7 +257,7 @@ public class Heatmap
 		Heatmap result = new Heatmap();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 				result._values[line, row] = Mathf.Clamp01(1.0f - _values[line, row]);
 
 		return result;
@@ -266,7 +266,7 @@ public class Heatmap
 	public void Invert()
 	{
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 				_values[line, row] = Mathf.Clamp01(1.0f - _values[line, row]);
 	}
 
@@ -280,7 +280,7 @@ public class Heatmap
 			// Only odd inner indices are sampled: lines 1..9 and rows 1..13 step 2, 5 x 7 = 35
 			// cells at most; invalid cells are skipped.
 			for (int line = 1; line < MaxLine - 1; line += 2)
-				for (int row = 1; row < MaxRegister - 1; row += 2)
+				for (int row = 1; row < MaxRow - 1; row += 2)
 				{
 					if (!_invalidCases[line, row])
 					{
@@ -301,7 +301,7 @@ public class Heatmap
 			float total = 0.0f;
 
 			for (int line = 1; line < MaxLine - 1; line += 2)
-				for (int row = 1; row < MaxRegister - 1; row += 2)
+				for (int row = 1; row < MaxRow - 1; row += 2)
 				{
 					if (!_invalidCases[line, row])
 						total += _values[line, row];
@@ -316,7 +316,7 @@ public class Heatmap
 		Heatmap result = new Heatmap();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 			{
 				float value1 = h1._invalidCases[line, row] ? 0.0f : h1._values[line, row];
 				float value2 = h2._invalidCases[line, row] ? 0.0f : h2._values[line, row];
@@ -339,7 +339,7 @@ public class Heatmap
 		Heatmap result = new Heatmap();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 			{
 				result._values[line, row] = f * h._values[line, row];
 				result._invalidCases[line, row] = h._invalidCases[line, row];
@@ -356,7 +356,7 @@ public class Heatmap
 		Heatmap result = new Heatmap();
 
 		for (int line = 0; line < MaxLine; line++)
-			for (int row = 0; row < MaxRegister; row++)
+			for (int row = 0; row < MaxRow; row++)
 			{
 				result._values[line, row] = h1._values[line, row] * h2._values[line, row];
 				// Product is invalid where either input is invalid, unlike addition; values are

@@ -70,12 +70,12 @@ public class InfoPanel : SwissArmyKnife.Singleton<InfoPanel>
 
      private int CountAppartments(int? standing)
     {
-        int t = 0;
-        for (int d0 = 0; d0 < District.HEIGHT; d0++)
+        int count = 0;
+        for (int y = 0; y < District.HEIGHT; y++)
         {
-            for (int d1 = 0; d1 < District.WIDTH; d1++)
+            for (int x = 0; x < District.WIDTH; x++)
             {
-                Block block = District.Instance._blocks[d0, d1];
+                Block block = District.Instance._blocks[y, x];
                 if (block != null && block.Construction != null)
                 {
                     foreach (Module module in block.Construction.ModulesPerSlot)
@@ -86,14 +86,14 @@ public class InfoPanel : SwissArmyKnife.Singleton<InfoPanel>
                             // with beds.
                             if (standing == null || module._standing == standing)
                             {
-                                t++;
+                                count++;
                             }
                         }
                     }
                 }
             }
         }
-        return t;
+        return count;
     }
 
 }

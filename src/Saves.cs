@@ -28,8 +28,8 @@ public class Saves : Saves<DistrictSave, Saves>
 				int networkCount = networks.Length;
 				districtSave.Undergrounds = new string[networkCount];
 				for (int n=0; n < networkCount; n++) {
-						UndergroundNetwork type = networks [n];
-						districtSave.Undergrounds [n] = type.ConnectionsToString ();
+						UndergroundNetwork network = networks [n];
+						districtSave.Undergrounds [n] = network.ConnectionsToString ();
 				}
 				// The outer grid index is used as the second index of _blocks, and the inner one
 				// as the first. That is why the bounds are checked against LINES and ROWS swapped.
@@ -220,8 +220,8 @@ public class Saves : Saves<DistrictSave, Saves>
 				// networks are left untouched.
 				int networkCount = Mathf.Min (district._undergroundnetworksbyType.Length, save.Undergrounds.Length);
 				for (int m=0; m<networkCount; m++) {
-						UndergroundNetwork type = district._undergroundnetworksbyType [m];
-						type.ConnectionsFromString (save.Undergrounds [m]);
+						UndergroundNetwork network = district._undergroundnetworksbyType [m];
+						network.ConnectionsFromString (save.Undergrounds [m]);
 				}
 
 				yield return new WaitForEndOfFrame ();

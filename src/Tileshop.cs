@@ -30,12 +30,12 @@ public class Tileshop : Singleton<Tileshop>
         _modulesByID = new Dictionary<string, Module>();
         // Modules are the children of this object; a duplicate ID is logged and the first one
         // found is kept.
-        foreach (Module bonus in this.transform.GetComponentsInChildren<Module>())
+        foreach (Module module in this.transform.GetComponentsInChildren<Module>())
         {
-            if (_modulesByID.ContainsKey(bonus._id))
-                Debug.LogWarning("Double ID " + bonus._id);
+            if (_modulesByID.ContainsKey(module._id))
+                Debug.LogWarning("Double ID " + module._id);
             else
-                _modulesByID.Add(bonus._id, bonus);
+                _modulesByID.Add(module._id, module);
         }
 
         _constructionsByID = new Dictionary<string, Construction>();
@@ -43,24 +43,24 @@ public class Tileshop : Singleton<Tileshop>
 
         for (int i = 0; i < _tilePrefabs.Length; ++i)
         {
-            Tile bat = _tilePrefabs[i];
+            Tile tile = _tilePrefabs[i];
             // Every tile prefab needs a Construction component; its _id is the key, and a later
             // entry overwrites an earlier one.
-            _tilesByID[bat.GetComponent<Construction>()._id] = bat;
+            _tilesByID[tile.GetComponent<Construction>()._id] = tile;
         }
         for (int i = 0; i < _buildingPrefabs.Length; ++i)
         {
-            Construction bat = _buildingPrefabs[i];
+            Construction construction = _buildingPrefabs[i];
             // Constructions are keyed by object name, not _id; Add throws on a duplicate name.
-            _constructionsByID.Add(bat.name, bat);
+            _constructionsByID.Add(construction.name, construction);
             // Building IDs can overwrite tile entries with the same ID.
-            _tilesByID[bat._id] = bat.GetComponent<Tile>();
+            _tilesByID[construction._id] = construction.GetComponent<Tile>();
         }
 
         for (int i = 0; i < _roadPrefabs.Length; ++i)
         {
-            Construction bat = _roadPrefabs[i];
-            _constructionsByID.Add(bat.name, bat);
+            Construction construction = _roadPrefabs[i];
+            _constructionsByID.Add(construction.name, construction);
         }
 
         _emptyTerrainPrefabTile = _emptyTerrainPrefab.GetComponent<Tile>();
@@ -72,23 +72,23 @@ public class Tileshop : Singleton<Tileshop>
 
     public Module GetModule(string key)
     {
-        Module bat = null;
-        _modulesByID.TryGetValue(key, out bat);
-        return bat;
+        Module module = null;
+        _modulesByID.TryGetValue(key, out module);
+        return module;
     }
 
     public Construction GetConstruction(string key)
     {
-        Construction bat = null;
-        _constructionsByID.TryGetValue(key, out bat);
-        return bat;
+        Construction construction = null;
+        _constructionsByID.TryGetValue(key, out construction);
+        return construction;
     }
 
     public Tile GetTile(string key)
     {
-        Tile bat = null;
-        _tilesByID.TryGetValue(key, out bat);
-        return bat;
+        Tile tile = null;
+        _tilesByID.TryGetValue(key, out tile);
+        return tile;
     }
 
     IEnumerator LoadParameters()

@@ -244,10 +244,10 @@ public class UIBuildingBubble : UIModuleDisplay
         {
             copyButton.interactable = true;
         }
-        bool pasteImaginationIsOK = CopyPasteButton.CanPasteTo(_construction);
+        bool canPaste = CopyPasteButton.CanPasteTo(_construction);
         foreach (Button pasteButton in this._pasteButtons)
         {
-            pasteButton.interactable = pasteImaginationIsOK;
+            pasteButton.interactable = canPaste;
         }
     }
 

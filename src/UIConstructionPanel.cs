@@ -58,7 +58,7 @@ public class UIConstructionPanel : UIModuleDisplay
         {
             _construction = ConstructionInterface.Instance.InitRoadMode(constructionPrefab);
             // Prefab references become instance references before the module subpanel edits them.
-            _construction.ReplacereferenestoPrefabsByReferencestoInstances();
+            _construction.ReplaceReferencesToPrefabsByReferencesToInstances();
             OpenModuleSubpanel(_construction);
         }
         else

@@ -147,11 +147,11 @@ public class UndergroundNetwork : MonoBehaviour {
 
         // The arrow's grid position has to land on a node cell (both coordinates even); any other
         // cell leaves _nodes empty at that index.
-        int l, g;
+        int entryLine, entryRow;
         District district = GetComponentInParent<District>();
-        district.ToGridPosition(_entryOrExitArrow.transform.localPosition, out l, out g);
-        _nodes[l + (g * 11)]._connected = true;
-        UndergroundNode focus = _nodes[l + (g * 11)];
+        district.ToGridPosition(_entryOrExitArrow.transform.localPosition, out entryLine, out entryRow);
+        _nodes[entryLine + (entryRow * 11)]._connected = true;
+        UndergroundNode focus = _nodes[entryLine + (entryRow * 11)];
 
         int iterations = 0;
         // This is a flood fill that picks the next node reached but not yet expanded. The 10000

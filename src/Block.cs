@@ -56,8 +56,8 @@ public class Block : MonoBehaviour {
 
 		_bubbles = new List<Image>();
 		_bubbles.Add(_firstBubble);
-		// One slot per motion style; four entries are assumed by callers indexing this array.
-		AccessibilityPerMostionStyle = new float[4];
+		// One slot per motion style.
+		AccessibilityPerMostionStyle = new float[(int)MotionStyle.Count];
 	}
 
 

@@ -62,7 +62,7 @@ public class District : SwissArmyKnife.Singleton<District> {
 
 	public Block[,] _blocks;
 
-	public UndergroundNetwork[] _undergroundnetworksbyType = new UndergroundNetwork[7];
+	public UndergroundNetwork[] _undergroundnetworksbyType = new UndergroundNetwork[(int)UndergroundNetworkType.Count];
 	public Texture2D _editorConnectionTexture;
 
 	public void Awake() {
@@ -181,7 +181,7 @@ public class District : SwissArmyKnife.Singleton<District> {
 		// even) get no block.
 		_blocks = new Block[LINES, ROWS];
 		for(int i=1; i < (ROWS - 1); i++) {
-			for(int j=1; j < (ROWS - 5); j++) {
+			for(int j=1; j < (LINES - 1); j++) {
 				Block block = null;
 				BlockType blockType = BlockType.XRoad;
 				if(i%2 == 1 && j%2 == 1) {

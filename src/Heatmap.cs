@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public class Heatmap
 {
-	private const int MaxLine = 11;
-	private const int MaxRow = 15;
+	private const int MaxLine = District.LINES;
+	private const int MaxRow = District.ROWS;
 
 	private float[,] _values;
 	private bool[,] _invalidCases;

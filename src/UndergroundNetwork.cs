@@ -23,22 +23,22 @@ public class UndergroundNetwork : MonoBehaviour {
 
         // All three arrays have 165 (11 * 15) slots, but each only fills the slots of its own cell
         // kind; the other slots stay null or false.
-        _connections = new UndergroundConnection [165];
-        _connectedBlocks = new bool [165];
-        _nodes = new UndergroundNode [165];
+        _connections = new UndergroundConnection [District.LINES * District.ROWS];
+        _connectedBlocks = new bool [District.LINES * District.ROWS];
+        _nodes = new UndergroundNode [District.LINES * District.ROWS];
 
-        for(int row = 0; row < 15; row++)
-            for(int line = 0; line < 11; line++)
+        for(int row = 0; row < District.ROWS; row++)
+            for(int line = 0; line < District.LINES; line++)
                 if((line % 2) + (row % 2) == 0) { // Interpretation : it's a node
                     var node = Instantiate<UndergroundNode>(_nodePrefab);
                     node.transform.SetParent(transform);
                     node.transform.position = district.GridPosition(line, row);
                     node.name = "Node [" + line + ", " + row + "]";
-                    _nodes[line + (row * 11)] = node;
+                    _nodes[line + (row * District.LINES)] = node;
                 }
 
-        for(int row = 0; row < 15; row++)
-            for(int line = 0; line < 11; line++)
+        for(int row = 0; row < District.ROWS; row++)
+            for(int line = 0; line < District.LINES; line++)
                 if((line % 2) + (row % 2) == 1) { // Interpretation : it's a connection
                     var connection = Instantiate<UndergroundConnection>(_connectionPrefab);
                     connection.transform.SetParent(transform);
@@ -62,7 +62,7 @@ public class UndergroundNetwork : MonoBehaviour {
                         connection.ConnectToNode(Node(line, row + 1));
                     }
 
-                    _connections[line + (row * 11)] = connection;
+                    _connections[line + (row * District.LINES)] = connection;
             }
     }
 
@@ -72,20 +72,20 @@ public class UndergroundNetwork : MonoBehaviour {
     /// </summary>
     private void UpdateOnlyNodes() {
         District district = GetComponentInParent<District>();
-        _nodes = new UndergroundNode [165];
+        _nodes = new UndergroundNode [District.LINES * District.ROWS];
 
-        for (int row = 0; row < 15; row++)
-            for (int line = 0; line < 11; line++)
+        for (int row = 0; row < District.ROWS; row++)
+            for (int line = 0; line < District.LINES; line++)
                 if ((line % 2) + (row % 2) == 0) { // Interpretation : it's a node
                     var node = Instantiate<UndergroundNode>(_nodePrefab);
                     node.transform.SetParent(transform);
                     node.transform.position = district.GridPosition(line, row);
                     node.name = "Node [" + line + ", " + row + "]";
-                    _nodes[line + (row * 11)] = node;
+                    _nodes[line + (row * District.LINES)] = node;
                 }
 
-        for (int row = 0; row < 15; row++)
-            for (int line = 0; line < 11; line++)
+        for (int row = 0; row < District.ROWS; row++)
+            for (int line = 0; line < District.LINES; line++)
                 if ((line % 2) + (row % 2) == 1) { // Interpretation : it's a connection
                     var connection = Connection(line, row);
                     if (line % 2 == 1) {
@@ -105,20 +105,20 @@ public class UndergroundNetwork : MonoBehaviour {
     /// out-of-range index still throws.
     /// </summary>
     private UndergroundNode Node(int line, int row) {
-        if (line + (row * 11) < 0 || line + (row * 11) >= _nodes.Length)
+        if (line + (row * District.LINES) < 0 || line + (row * District.LINES) >= _nodes.Length)
             Debug.LogWarning("Node indices " + line + ", " + row + " out of bounds");
-        else if (_nodes[line + (row * 11)] == null)
+        else if (_nodes[line + (row * District.LINES)] == null)
             Debug.LogWarning("Node at " + line + ", " + row + " is null");
 
-        return _nodes[line + (row * 11)];
+        return _nodes[line + (row * District.LINES)];
     }
 
     private UndergroundConnection Connection(int line, int row) {
-        if (line + (row * 11) < 0 || line + (row * 11) >= _connections.Length)
+        if (line + (row * District.LINES) < 0 || line + (row * District.LINES) >= _connections.Length)
             Debug.LogWarning("Connection indices " + line + ", " + row + " out of bounds");
-        else if (_connections[line + (row * 11)] == null)
+        else if (_connections[line + (row * District.LINES)] == null)
             Debug.LogWarning("Connection at " + line + ", " + row + " is null");
-        return _connections[line + (row * 11)];
+        return _connections[line + (row * District.LINES)];
     }
 
     /// <summary>
@@ -130,18 +130,18 @@ public class UndergroundNetwork : MonoBehaviour {
 
         var unconnectedNodes = new List<UndergroundNode>();
 
-        for(int row = 0; row < 15; row++)
-            for (int line = 0; line < 11; line++)
+        for(int row = 0; row < District.ROWS; row++)
+            for (int line = 0; line < District.LINES; line++)
                 switch ((line % 2) + (row % 2)) {
                     case 0:
                         Node(line, row)._connected = false;
-                        unconnectedNodes.Add(_nodes[line + (row * 11)]);
+                        unconnectedNodes.Add(_nodes[line + (row * District.LINES)]);
                         break;
                     case 1:
                         Connection(line, row)._connected = false;
                         break;
                     default: // case 2
-                        _connectedBlocks[line + (row * 11)] = false;
+                        _connectedBlocks[line + (row * District.LINES)] = false;
                         break;
                 }
 
@@ -150,8 +150,8 @@ public class UndergroundNetwork : MonoBehaviour {
         int entryLine, entryRow;
         District district = GetComponentInParent<District>();
         district.ToGridPosition(_entryOrExitArrow.transform.localPosition, out entryLine, out entryRow);
-        _nodes[entryLine + (entryRow * 11)]._connected = true;
-        UndergroundNode focus = _nodes[entryLine + (entryRow * 11)];
+        _nodes[entryLine + (entryRow * District.LINES)]._connected = true;
+        UndergroundNode focus = _nodes[entryLine + (entryRow * District.LINES)];
 
         int iterations = 0;
         // This is a flood fill that picks the next node reached but not yet expanded. The 10000
@@ -180,15 +180,15 @@ public class UndergroundNetwork : MonoBehaviour {
         // Rows 0 and 14 are skipped because a horizontal connection there would index a block row
         // outside the grid. Vertical connections on rows 1 to 13 lie on even lines, which the loop
         // still covers.
-        for (int row = 1; row < 14; row++)
-            for (int line = 0; line < 11; line++)
+        for (int row = 1; row < District.ROWS - 1; row++)
+            for (int line = 0; line < District.LINES; line++)
                 if ((line % 2) + (row % 2) == 1 && Connection(line, row)._connected) {
                     if(line % 2 == 1) {
-                        _connectedBlocks[line + ((row - 1) * 11)] = true;
-                        _connectedBlocks[line + ((row + 1) * 11)] = true;
+                        _connectedBlocks[line + ((row - 1) * District.LINES)] = true;
+                        _connectedBlocks[line + ((row + 1) * District.LINES)] = true;
                     } else {
-                        _connectedBlocks[(line - 1) + (row * 11)] = true;
-                        _connectedBlocks[(line + 1) + (row * 11)] = true;
+                        _connectedBlocks[(line - 1) + (row * District.LINES)] = true;
+                        _connectedBlocks[(line + 1) + (row * District.LINES)] = true;
                     }
                 }
     }
@@ -198,18 +198,18 @@ public class UndergroundNetwork : MonoBehaviour {
     /// </summary>
     public bool IsConnectionActive(int row, int line) {
         InitializeConnectionsIfNecessary();
-        var connection = _connections[line + (row * 11)];
+        var connection = _connections[line + (row * District.LINES)];
         return connection != null ? connection.IsActive : false;
     }
 
     public bool IsBlockConnected(int row, int line) {
         InitializeConnectionsIfNecessary();
-        return _connectedBlocks[line + (row * 11)];
+        return _connectedBlocks[line + (row * District.LINES)];
     }
 
     public void SetConnectionActive(int row, int line, bool on) {
         InitializeConnectionsIfNecessary();
-        var connection = _connections[line + (row * 11)];
+        var connection = _connections[line + (row * District.LINES)];
         if (connection != null) {
             connection.IsActive = on;
         }
@@ -221,7 +221,7 @@ public class UndergroundNetwork : MonoBehaviour {
 
     public void ToggleConnection(int row, int line) {
         InitializeConnectionsIfNecessary();
-        var connection = _connections[line + (row * 11)];
+        var connection = _connections[line + (row * District.LINES)];
         if (connection != null) {
             connection.IsActive = !connection.IsActive;
         }
@@ -233,9 +233,9 @@ public class UndergroundNetwork : MonoBehaviour {
         InitializeConnectionsIfNecessary();
 
         // Only connections and not the border ones
-        for (int row = 1; row < 14; row++)
-            for (int line = 1; line < 10; line++) {
-                var connection = _connections[line + (row * 11)];
+        for (int row = 1; row < District.ROWS - 1; row++)
+            for (int line = 1; line < District.LINES - 1; line++) {
+                var connection = _connections[line + (row * District.LINES)];
                 if (connection != null) {
                     connection.IsActive = false;
                 }
@@ -276,10 +276,10 @@ public class UndergroundNetwork : MonoBehaviour {
     private void InitializeConnectionsIfNecessary() {
         // A missing array or one of the wrong size forces a full rebuild of the connections, which
         // also recreates the nodes.
-        if (_connections == null || _connections.Length != 165 || _connectedBlocks == null || _connectedBlocks.Length != 165) {
+        if (_connections == null || _connections.Length != District.LINES * District.ROWS || _connectedBlocks == null || _connectedBlocks.Length != District.LINES * District.ROWS) {
             InitializeConnections();
         }
-        if (_nodes == null || _nodes.Length != 165) {
+        if (_nodes == null || _nodes.Length != District.LINES * District.ROWS) {
             UpdateOnlyNodes();
         }
     }

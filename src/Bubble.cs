@@ -55,7 +55,7 @@ public class Bubble : MonoBehaviour {
 		// fraction of a second.
 		transform.rotation = Quaternion.Lerp(transform.rotation, _targetRotation, SMOOTHING_SPEED * Time.deltaTime);
 
-		float _targetScale = ComputeTargetScale();
+		_targetScale = ComputeTargetScale();
 		float newScale = Mathf.Lerp(transform.localScale.x, _targetScale, SMOOTHING_SPEED * Time.deltaTime);
 		transform.localScale = Vector3.one * newScale;
 	}
